@@ -593,6 +593,25 @@ namespace CrossCountryApplet.Controllers
             string json = string.Empty;
 
             ResponseModel<List<string>> responseModel = new ResponseModel<List<string>>();
+            try
+            {
+                var result = _CrossCountryService.UserImgSaveUrl(Url);
+                if (result.code == "200")
+                {
+                    responseModel.Code = 200;
+                    responseModel.Result = result.UserImgUrl;
+                }
+                else if (result.code == "401")
+                {
+                    responseModel.Code = 401;
+                    responseModel.Message = "图片数量不能超过9张";
+                }
+            }
+            catch (Exception ex)
+            {
+                responseModel.Code = 500;
+                responseModel.Message = ex.Message;
+            }
             return responseModel;
         }
 

@@ -1,4 +1,3 @@
-using CrossCountryApplet.Data.Entity;
 using CrossCountryApplet.Data.Models;
 using CrossCountryApplet.Data.Repositories;
 using CrossCountryApplet.ViewModels;

@@ -95,7 +95,7 @@ namespace CrossCountryApplet.Data.Models
                 var deProvider = new JWT.UtcDateTimeProvider();
                 var deValidator = new JWT.JwtValidator(deSerializer, deProvider);
                 var deEncoder = new JwtBase64UrlEncoder();
-                IJwtDecoder dedecoder = new JwtDecoder(deSerializer, deValidator, deEncoder);
+                IJwtDecoder dedecoder = new JwtDecoder(deSerializer, deValidator, deEncoder, new HMACSHA256Algorithm());
 
                 // verify: true checks the signature against the same secret Encoder signs with, so
                 // a token signed with any other key fails here.
@@ -125,7 +125,7 @@ namespace CrossCountryApplet.Data.Models
                 var deProvider = new JWT.UtcDateTimeProvider();
                 var deValidator = new JWT.JwtValidator(deSerializer, deProvider);
                 var deEncoder = new JwtBase64UrlEncoder();
-                IJwtDecoder dedecoder = new JwtDecoder(deSerializer, deValidator, deEncoder);
+                IJwtDecoder dedecoder = new JwtDecoder(deSerializer, deValidator, deEncoder, new HMACSHA256Algorithm());
 
                 var json = dedecoder.Decode(token, secret, verify: true);
                 return true;

@@ -30,6 +30,10 @@ namespace CrossCountryApplet.Data.Models
         /// Last fetched access token, shared by every caller; it is null until a fetch returns one.
         /// </summary>
         private static string mAccessToken;
+        /// <summary>
+        /// WeChat's API host, set at start from the setting WeChatApiHost.
+        /// </summary>
+        public static string ApiHost = "https://api.weixin.qq.com";
 
         /// <summary>
         /// 返回访问Url
@@ -63,7 +67,7 @@ namespace CrossCountryApplet.Data.Models
         {
             // Values are inserted without URL encoding, so appId, secret and code must already be
             // query-safe.
-            string url = string.Format("https://api.weixin.qq.com/sns/jscode2session?appid={0}&secret={1}&js_code={2}&grant_type={3}", appId, secret, code, grantType);
+            string url = string.Format(ApiHost + "/sns/jscode2session?appid={0}&secret={1}&js_code={2}&grant_type={3}", appId, secret, code, grantType);
             return url;
         }
         /// <summary>
@@ -75,7 +79,7 @@ namespace CrossCountryApplet.Data.Models
             {
                 // Token request for the client_credential grant; its reply supplies the
                 // access_token the check endpoints need.
-                string url = string.Format("https://api.weixin.qq.com/cgi-bin/token?grant_type=client_credential&appid={0}&secret={1}", appid, appSecret);
+                string url = string.Format(ApiHost + "/cgi-bin/token?grant_type=client_credential&appid={0}&secret={1}", appid, appSecret);
                 return url;
             }
             catch (Exception)
@@ -95,12 +99,12 @@ namespace CrossCountryApplet.Data.Models
                 // null.
                 if (contType == 1)
                 {
-                    string url = string.Format("https://api.weixin.qq.com/wxa/msg_sec_check?access_token={0}", access_token);
+                    string url = string.Format(ApiHost + "/wxa/msg_sec_check?access_token={0}", access_token);
                     return url;
                 }
                 else if (contType == 2)
                 {
-                    string url = string.Format("https://api.weixin.qq.com/wxa/img_sec_check?access_token={0}", access_token);
+                    string url = string.Format(ApiHost + "/wxa/img_sec_check?access_token={0}", access_token);
                     return url;
                 }
                 else

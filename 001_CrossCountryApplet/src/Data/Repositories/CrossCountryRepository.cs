@@ -335,7 +335,7 @@ namespace CrossCountryApplet.Data.Repositories
                             + "." + Path.GetFileName(photo.FileName);
 
                         //新文件名                  
-                        BugFilePath = string.Format("\\Images\\", photo.FileName);
+                        BugFilePath = string.Format("/Images/", photo.FileName);
 
                         //新文件夹路径
                         string files_url = string.Format("/Images/{0}", newfileNamee);
@@ -434,7 +434,7 @@ namespace CrossCountryApplet.Data.Repositories
             string newfileNameData = string.Empty;
             //生成完整文件名
             RandomNumberGenerator r = System.Security.Cryptography.RandomNumberGenerator.Create();
-            newfileNameData = r.GetHashCode().ToString();
+            newfileNameData = RandomNumberGenerator.GetInt32(int.MaxValue).ToString();
             //截取后缀名
             string ex = System.IO.Path.GetExtension(url);
             //文件名
@@ -445,7 +445,7 @@ namespace CrossCountryApplet.Data.Repositories
 
             ///文件夹路径
             string rootPath = _hostingEnvironment.ContentRootPath;
-            string BugFilePath = string.Format("\\Images\\", newfilName);
+            string BugFilePath = string.Format("/Images/", newfilName);
             BugFilePath = rootPath + BugFilePath;
             //创建文件夹
             if (!Directory.Exists(BugFilePath))

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using OffRoadModel;
 using OffRoadModel.Models;
-using IdentityModelCasbinTrial6.Data.Repositories;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
@@ -81,7 +80,7 @@ namespace CrossCountryApplet.Data.Repositories
                 {
                     func = u => u.OpenId == OpenId;
                 }
-                var QueryDynamic = _DbContextHandle.Set<UserDynamic>();
+                var QueryDynamic = _DbContextHandle.Set<UserDynamic>().ToList();
                 List<_UserDynamic> userDynamics = new List<_UserDynamic>();
                 _UserDynamic userDynamic = new _UserDynamic();
                 foreach (var item in QueryDynamic)

@@ -6,7 +6,6 @@ using CrossCountryApplet.Data.Repositories;
 using CrossCountryApplet.ViewModels;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
-using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using OffRoadModel.Models;
 

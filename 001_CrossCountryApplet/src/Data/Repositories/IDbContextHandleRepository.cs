@@ -2,7 +2,6 @@ using Aliyun.Acs.Core;
 using Aliyun.Acs.Core.Exceptions;
 using Aliyun.Acs.Core.Http;
 using Aliyun.Acs.Core.Profile;
-using CrossCountryApplet.Managers;
 using Microsoft.Extensions.Configuration;
 using OffRoadModel.Models;
 using System;

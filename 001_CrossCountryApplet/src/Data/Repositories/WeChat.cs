@@ -1,16 +1,9 @@
 using Aliyun.Acs.Core.Exceptions;
-using Computer.Core;
 using CrossCountryApplet.Data.Models;
-using CrossCountryApplet.Utils;
 using CrossCountryApplet.ViewModels;
-using IdentityModelCasbinTrial6.Data.Repositories;
-using IdentityModelCasbinTrial6.Data.Services;
-using IdentityModelCasbinTrial6.ViewModels;
 using JWT;
 using JWT.Algorithms;
-using JWT.Exceptions;
 using JWT.Serializers;
-using LogHelper;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -27,10 +20,7 @@ using System.Net;
 using System.Threading.Tasks;
 using CrossCountryApplet.Data.Repositories;
 using CrossCountryApplet.ViewModels;
-using OffRoadModel.Repositories;
-using OSS;
 using Aliyun.OSS;
-using Aliyun.OSS.Util;
 using System.Text;
 using static System.Runtime.InteropServices.RuntimeInformation;
 using System.Runtime.InteropServices;
@@ -39,18 +29,20 @@ using System.Runtime.InteropServices;
 
 namespace CrossCountryApplet.Data.Repositories
 {
-    public class WeChat
+    [Route("api/[controller]/[action]")]
+    [ApiController]
+    public class WeChat : ControllerBase
     {
         /// 上传图片
 
         [Microsoft.AspNetCore.Mvc.HttpPost]
         public async Task<object> PostImgIdCard()
         {
-            var files = default(IFormFileCollection);
+            var files = Request.Form.Files;
 
             var size = files.Sum(f => f.Length);
 
-            var basePath = Directory.GetCurrentDirectory() + "\\wwwroot\\img\\IdCard\\";
+            var basePath = Directory.GetCurrentDirectory() + "/wwwroot/img/IdCard/";
             if (!Directory.Exists(basePath))
             {
                 Directory.CreateDirectory(basePath);
@@ -97,7 +89,7 @@ namespace CrossCountryApplet.Data.Repositories
             try
             {
                 string url =
-                    "https://api.weixin.qq.com/cgi-bin/token?grant_type=client_credential&appid=" +
+                    OAuth.ApiHost + "/cgi-bin/token?grant_type=client_credential&appid=" +
                     appid + "&secret=" + secret;
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);//创建请求对象  
                 request.Method = "GET";//请求方式  
@@ -128,7 +120,7 @@ namespace CrossCountryApplet.Data.Repositories
             try
             {
                 string url =
-                    "https://api.weixin.qq.com/cgi-bin/getcallbackip?access_token=" + token;
+                    OAuth.ApiHost + "/cgi-bin/getcallbackip?access_token=" + token;
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);//创建请求对象  
                 request.Method = "GET";//请求方式  
                 request.ContentType = "text/html;charset=utf-8";

@@ -1,0 +1,13 @@
+using System;
+
+namespace CrossCountryApplet
+{
+    public class WeatherForecast
+    {
+        public DateTime Date { get; set; }
+
+        public int TemperatureC { get; set; }
+
+        public string Summary { get; set; }
+    }
+}
