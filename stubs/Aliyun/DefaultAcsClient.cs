@@ -17,7 +17,6 @@ namespace Aliyun.Acs.Core.Http
 {
     public enum MethodType
     {
-        GET,
         POST
     }
 }
@@ -47,11 +46,9 @@ namespace Aliyun.Acs.Core
     public class DefaultAcsClient
     {
         private static readonly Regex MobileNumber = new Regex(@"^(\+?86)?1[3-9]\d{9}$");
-        private readonly IClientProfile profile;
 
         public DefaultAcsClient(IClientProfile profile)
         {
-            this.profile = profile;
         }
 
         public CommonResponse GetCommonResponse(CommonRequest request)

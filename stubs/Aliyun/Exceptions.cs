@@ -10,10 +10,7 @@ namespace Aliyun.Acs.Core.Exceptions
     {
         public ClientException(string errorCode, string errorMessage) : base(errorCode + " : " + errorMessage)
         {
-            ErrorCode = errorCode;
         }
-
-        public string ErrorCode { get; private set; }
     }
 
     public class ServerException : ClientException

@@ -1,6 +1,6 @@
 /*
- * Stand-in for Aliyun.Acs.Core.Profile of aliyun-net-sdk-core: the region and access key that a
- * client is made with.
+ * Stand-in for Aliyun.Acs.Core.Profile of aliyun-net-sdk-core: the profile a client is made with.
+ * The stand-in client sends nothing out, so it keeps no region or access key.
  */
 namespace Aliyun.Acs.Core.Profile
 {
@@ -10,13 +10,9 @@ namespace Aliyun.Acs.Core.Profile
 
     public class DefaultProfile : IClientProfile
     {
-        public string RegionId { get; private set; }
-        public string AccessKeyId { get; private set; }
-        public string AccessKeySecret { get; private set; }
-
         public static DefaultProfile GetProfile(string regionId, string accessKeyId, string secret)
         {
-            return new DefaultProfile { RegionId = regionId, AccessKeyId = accessKeyId, AccessKeySecret = secret };
+            return new DefaultProfile();
         }
     }
 }

@@ -26,6 +26,7 @@ var tokens = new ConcurrentDictionary<string, DateTime>();
 string[] refusedWords = { "赌博", "毒品", "色情", "gambling", "narcotics" };
 
 object Error(int errcode, string errmsg) => new { errcode, errmsg };
+var invalidToken = Results.Json(Error(40001, "invalid credential, access_token is invalid or not latest"));
 bool Issued(string token) => token != null && tokens.TryGetValue(token, out var expires) && expires > DateTime.UtcNow;
 string Hash(string text) => Convert.ToBase64String(SHA256.HashData(Encoding.UTF8.GetBytes(text))).Replace('+', '-').Replace('/', '_');
 
@@ -48,7 +49,7 @@ app.MapGet("/sns/jscode2session", (string appid, string secret, string js_code, 
 
 app.MapPost("/wxa/msg_sec_check", async (HttpRequest request, string access_token) =>
 {
-    if (!Issued(access_token)) return Results.Json(Error(40001, "invalid credential, access_token is invalid or not latest"));
+    if (!Issued(access_token)) return invalidToken;
     string content;
     try
     {
@@ -66,7 +67,7 @@ app.MapPost("/wxa/msg_sec_check", async (HttpRequest request, string access_toke
 
 app.MapPost("/wxa/img_sec_check", async (HttpRequest request, string access_token) =>
 {
-    if (!Issued(access_token)) return Results.Json(Error(40001, "invalid credential, access_token is invalid or not latest"));
+    if (!Issued(access_token)) return invalidToken;
     using var memory = new MemoryStream();
     await request.Body.CopyToAsync(memory);
     var data = memory.ToArray();
@@ -78,7 +79,7 @@ app.MapPost("/wxa/img_sec_check", async (HttpRequest request, string access_toke
 
 app.MapGet("/cgi-bin/getcallbackip", (string access_token) =>
 {
-    if (!Issued(access_token)) return Results.Json(Error(40001, "invalid credential, access_token is invalid or not latest"));
+    if (!Issued(access_token)) return invalidToken;
     var addresses = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses;
     return Results.Json(new { ip_list = addresses.Select(address => new Uri(address).Host).Distinct().ToArray() });
 });
