@@ -21,6 +21,7 @@ builder.Services.AddControllers(options => options.AllowEmptyInputInBodyModelBin
     .ConfigureApiBehaviorOptions(options => options.SuppressConsumesConstraintForFormFileParameters = true);
 builder.Services.AddAuthentication("Cookies").AddCookie("Cookies");
 OAuth.ApiHost = builder.Configuration["WeChatApiHost"];
+JwtHelper.secret = builder.Configuration["JwtSecret"];
 
 var app = builder.Build();
 using (var scope = app.Services.CreateScope())

@@ -1,13 +1,17 @@
 /*
  * The database, text-check and text-message jobs of CrossCountryController, through HTTP.
  */
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using CrossCountryApplet.Data.Models;
+using CrossCountryApplet.Data.Repositories;
 using CrossCountryApplet.ViewModels;
 using Microsoft.Extensions.DependencyInjection;
 using OffRoadModel;
@@ -43,6 +47,8 @@ namespace CrossCountryApplet.Tests
 
             var user = await User("users-1");
             Assert.Equal(new[] { "Jeep/A1", "Tank 300/B2" }, user.Vehicle.Select(v => v.VehicleType + "/" + v.LicensePlate));
+            await app.Post<object>("AddOrModifyUserInfo", new { OpenId = "users-2", VehicleType = "Jeep", LicensePlate = "A1,B2" });
+            Assert.Equal(new[] { "Jeep/A1", "/B2" }, (await User("users-2")).Vehicle.Select(v => v.VehicleType + "/" + v.LicensePlate));
             Assert.Equal(401, (await app.Get<List<UserInfo>>("GetUsersData?OpenID=")).Code);
             Assert.Equal(204, (await app.Get<List<UserInfo>>("GetUsersData?OpenID=nobody")).Code);
         }
@@ -53,13 +59,17 @@ namespace CrossCountryApplet.Tests
             Assert.Equal(200, (await app.Post<object>("AddOrModifyUserInfo", new { OpenId = "info-1", Name = "Wang" })).Code);
             Assert.Equal(2, (await User("info-1")).Votes);
 
-            await app.Post<object>("AddOrModifyUserInfo", new { OpenId = "info-1", Nickname = "w", income = 10.5 });
+            await app.Post<object>("AddOrModifyUserInfo", new { OpenId = "info-1", Nickname = "w", income = 10.5, walkietalkie = "radio" });
             var user = await User("info-1");
-            Assert.Equal(("w", 10.5, 6), (user.Nickname, user.income, user.Votes));
+            Assert.Equal(("w", 10.5, "radio", 8), (user.Nickname, user.income, user.walkietalkie, user.Votes));
 
             await app.Post<object>("AddOrModifyUserInfo", new { OpenId = "info-1", Nickname = "ww", Address = "Beijing" });
             user = await User("info-1");
-            Assert.Equal(("ww", "Beijing", 8), (user.Nickname, user.Address, user.Votes));
+            Assert.Equal(("ww", "Beijing", 10), (user.Nickname, user.Address, user.Votes));
+
+            await app.Post<object>("AddOrModifyUserInfo", new { OpenId = "info-1", drivingage = "5", tirebrand = "BFG" });
+            user = await User("info-1");
+            Assert.Equal(("5", "BFG", 14), (user.drivingage, user.tirebrand, user.Votes));
 
             Assert.Equal(401, (await app.Post<object>("AddOrModifyUserInfo", new { Name = "no id" })).Code);
             Assert.Equal(409, (await app.Post<object>("AddOrModifyUserInfo", new { OpenId = "info-2", Name = "gambling" })).Code);
@@ -82,13 +92,14 @@ namespace CrossCountryApplet.Tests
         {
             await app.Post<object>("AddOrModifyUserInfo", new { OpenId = "dyn-1", Name = "Zhao" });
             var first = await AddPost("dyn-1", "one", "a.jpg,b.jpg,c.jpg");
-            var second = await AddPost("dyn-1", "two", "d.jpg");
+            var second = await AddPost("dyn-1", "two", "d.jpg,e.jpg");
             await app.Post<object>("AddOrModifyVoteInfo", new { OpenId = "dyn-voter", ToOpenId = "dyn-1", dynamicId = second });
 
             var reply = await app.Get<RespnseDynamic>("GetUserDynamic?OpenID=dyn-1&PageSize=10");
             Assert.Equal(200, reply.Code);
             Assert.Equal(new[] { second, first }, reply.Result.dynamic.Select(d => d.DY_dynamicId));
             Assert.Equal(new[] { "a.jpg", "b.jpg", "c.jpg" }, reply.Result.dynamic[1].DY_Images);
+            Assert.Equal(new[] { "d.jpg", "e.jpg" }, reply.Result.dynamic[0].DY_Images);
             Assert.Equal((1, 0), (reply.Result.dynamic[0].DY_Votes, reply.Result.dynamic[1].DY_Votes));
             Assert.True(reply.Result.dynamic[0].DY_Ranking < reply.Result.dynamic[1].DY_Ranking);
             Assert.Equal("Zhao", reply.Result.user.Single().Name);
@@ -96,6 +107,8 @@ namespace CrossCountryApplet.Tests
             Assert.Equal("1", (await app.Get<RespnseDynamic>($"GetUserDynamic?dynamicID={second}&OpenID=dyn-voter")).Result.IstoVotes);
             Assert.Equal("0", (await app.Get<RespnseDynamic>($"GetUserDynamic?dynamicID={second}&OpenID=dyn-other")).Result.IstoVotes);
             Assert.Equal(204, (await app.Get<RespnseDynamic>("GetUserDynamic?dynamicID=999999")).Code);
+            using var scope = app.Services.CreateScope();
+            Assert.Equal("", scope.ServiceProvider.GetRequiredService<ICrossCountryRepository>().GetIstoVotes(999999, "dyn-voter"));
         }
 
         [Fact]
@@ -179,6 +192,7 @@ namespace CrossCountryApplet.Tests
 
             Assert.Equal(200, (await app.Post<object>("ModifyForwardingNumber", new { DynamicId = post })).Code);
             await app.Post<object>("ModifyForwardingNumber", new { DynamicId = post });
+            await app.Post<object>("AddOrModifyDynamic", new { id = post, Content = "edited" });
             Assert.Equal(2, (await app.Get<RespnseDynamic>("GetUserDynamic?dynamicID=" + post)).Result.dynamic.Single().DY_ForwardingNumber);
             Assert.Equal(401, (await app.Post<object>("ModifyForwardingNumber", new { DynamicId = 0 })).Code);
         }
@@ -186,17 +200,27 @@ namespace CrossCountryApplet.Tests
         [Fact]
         public async Task SmsCodeBindsThePhoneOnlyWithTheRightCode()
         {
+            var console = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
             var sent = await app.Post<List<SMS>>("AuthenticationSMS", new { phoneNumber = "13800138000" });
+            Console.SetOut(console);
             Assert.Equal(200, sent.Code);
-            var code = new JwtHelper().Decoder(sent.RequestId).Replace("13800138000", "");
+            var code = Regex.Match(printed.ToString(), "13800138000 .*\\{\"code\":\"([0-9]{4})\"\\}").Groups[1].Value;
             Assert.Matches("^[0-9]{4}$", code);
+            Assert.DoesNotContain(code + "13800138000", JwtHelper.Decoder2(sent.RequestId));
 
             var wrong = code == "0000" ? "1111" : "0000";
             Assert.Equal(300, (await app.Post<List<SMS>>("SMSverificationbinding", new { phone = "13800138000", code = wrong, sent.RequestId, openId = "sms-1" })).Code);
             Assert.Equal(204, (await app.Get<List<UserInfo>>("GetUsersData?OpenID=sms-1")).Code);
+            Assert.Equal(400, (await app.Post<List<SMS>>("SMSverificationbinding", new { phone = "13800138000", code, sent.RequestId })).Code);
             Assert.Equal(200, (await app.Post<List<SMS>>("SMSverificationbinding", new { phone = "13800138000", code, sent.RequestId, openId = "sms-1", name = "Zhou" })).Code);
             var user = await User("sms-1");
             Assert.Equal(("13800138000", "Zhou"), (user.Mobile, user.Name));
+            await app.Post<object>("AddOrModifyUserInfo", new { OpenId = "sms-2", Name = "Zheng", Nickname = "z", VehicleType = "Jeep" });
+            await app.Post<List<SMS>>("SMSverificationbinding", new { phone = "13800138000", code, sent.RequestId, openId = "sms-2" });
+            user = await User("sms-2");
+            Assert.Equal(("13800138000", "z", "Jeep"), (user.Mobile, user.Nickname, user.VehicleType));
             Assert.Equal(401, (await app.Post<List<SMS>>("AuthenticationSMS", new { phoneNumber = "" })).Code);
         }
 

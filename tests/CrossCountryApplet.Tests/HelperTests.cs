@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
+using System.Text.Json;
 using CrossCountryApplet.Data.Help;
 using CrossCountryApplet.Data.Models;
 using Microsoft.AspNetCore.Http;
@@ -30,9 +32,12 @@ namespace CrossCountryApplet.Tests
         public void UploadImageScalesEveryFileAndRefusesAnEmptyList()
         {
             IFormFile File(string name, byte[] data) => new FormFile(new MemoryStream(data), 0, data.Length, "files", name);
-            var files = new List<IFormFile> { File("a.png", AppFixture.Image(300, 200, ImageFormat.Png)), File("b.jpg", AppFixture.Image(200, 300, ImageFormat.Jpeg)) };
+            var files = new List<IFormFile> { File("a.png", AppFixture.Image(300, 200, ImageFormat.Png)), File("b.bmp", AppFixture.Image(700, 700, ImageFormat.Bmp)) };
 
-            new UploadHelp().UploadImage(files);
+            var images = new UploadHelp().UploadImage(files).Select(Image.FromStream).ToList();
+            Assert.Equal((300, 200), (images[0].Width, images[0].Height));
+            Assert.InRange(images[1].Width, 1, 699);
+            Assert.Equal(images[1].Width, images[1].Height);
             Assert.Throws<Exception>(() => new UploadHelp().UploadImage(new List<IFormFile>()));
         }
 
@@ -45,6 +50,8 @@ namespace CrossCountryApplet.Tests
             Assert.Equal("123413800138000", jwt.Decoder(token));
             Assert.Equal(7, jwt.Decoderkey(token).KeyId);
             Assert.True(JwtHelper.Check(token));
+            var expires = JsonDocument.Parse(JwtHelper.Decoder2(token)).RootElement.GetProperty("exp").GetInt64();
+            Assert.InRange(expires - DateTimeOffset.UtcNow.ToUnixTimeSeconds(), 170, 180);
             var altered = token.Substring(0, token.Length - 2) + (token.EndsWith("AA") ? "BB" : "AA");
             Assert.Equal("", jwt.Decoder(altered));
             Assert.False(JwtHelper.Check(altered));
@@ -63,7 +70,7 @@ namespace CrossCountryApplet.Tests
         public void SafetyDetectionChecksTheSampleWithANewToken()
         {
             Assert.Equal("ok", OAuth.GetSafetyDetection("app1", "secret1").errmsg);
-            Assert.Equal("200", OAuth.GetSafetyDetection("app1", "").errcode);
+            Assert.Equal("41002", OAuth.GetSafetyDetection("app1", "").errcode);
         }
     }
 }

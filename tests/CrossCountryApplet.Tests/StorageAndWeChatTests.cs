@@ -12,6 +12,8 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using System.Threading.Tasks;
 using CrossCountryApplet.ViewModels;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace CrossCountryApplet.Tests
@@ -77,17 +79,21 @@ namespace CrossCountryApplet.Tests
         public async Task ImagesAtUrlsAreFetchedIntoStorageUpToNine()
         {
             var sources = new List<string>();
-            for (var i = 0; i < 3; i++)
+            for (var i = 0; i < 2; i++)
             {
                 var source = AppFixture.StandIn + "/offroad/sources/" + i + ".png";
                 await standIn.PutAsync(source, new ByteArrayContent(AppFixture.Image(8 + i, 8, ImageFormat.Png)));
                 sources.Add(source);
             }
 
+            var other = Path.Combine(app.Services.GetRequiredService<IWebHostEnvironment>().ContentRootPath, "Images", "other-upload.png");
+            Directory.CreateDirectory(Path.GetDirectoryName(other));
+            File.WriteAllBytes(other, AppFixture.Image(4, 4, ImageFormat.Png));
             var reply = await app.Client.PostAsync("api/CrossCountry/UserImgSave?Url=" + string.Join(",", sources), null);
             var saved = (await reply.Content.ReadFromJsonAsync<ResponseModel<List<string>>>()).Result.Single().Split(',');
-            Assert.Equal(3, saved.Distinct().Count());
-            for (var i = 0; i < 3; i++)
+            Assert.Equal(2, saved.Distinct().Count());
+            Assert.True(File.Exists(other));
+            for (var i = 0; i < 2; i++)
             {
                 Assert.Equal(await standIn.GetByteArrayAsync(sources[i]), await (await Stored(saved[i])).Content.ReadAsByteArrayAsync());
             }
@@ -116,16 +122,23 @@ namespace CrossCountryApplet.Tests
             var form = new MultipartFormDataContent { { new ByteArrayContent(jpg), "front", "front.jpg" }, { new ByteArrayContent(jpg), "back", "back.jpg" } };
             var reply = await (await app.Client.PostAsync("api/WeChat/PostImgIdCard", form)).Content.ReadFromJsonAsync<JsonElement>();
 
-            Assert.Equal(("", "/img/IdCard/back.jpg"), (reply.GetProperty("mess").GetString(), reply.GetProperty("uRl").GetString()));
-            Assert.Equal(jpg, File.ReadAllBytes(Path.Combine(Directory.GetCurrentDirectory(), "wwwroot/img/IdCard/front.jpg")));
+            Assert.Equal("", reply.GetProperty("mess").GetString());
+            Assert.Matches("^/img/IdCard/[0-9a-f-]{36}\\.back\\.jpg$", reply.GetProperty("uRl").GetString());
+            string Saved(JsonElement answer) => Directory.GetCurrentDirectory() + "/wwwroot" + answer.GetProperty("uRl").GetString();
+            Assert.Equal(jpg, File.ReadAllBytes(Saved(reply)));
 
-            async Task<string> Mess(string name, byte[] data)
+            async Task<JsonElement> Single(string name, byte[] data)
             {
                 var single = new MultipartFormDataContent { { new ByteArrayContent(data), "file", name } };
-                return (await (await app.Client.PostAsync("api/WeChat/PostImgIdCard", single)).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("mess").GetString();
+                return await (await app.Client.PostAsync("api/WeChat/PostImgIdCard", single)).Content.ReadFromJsonAsync<JsonElement>();
             }
-            Assert.Equal("上传文件扩展名是不允许的扩展名。", await Mess("card.txt", jpg));
-            Assert.Equal("上传文件大小超过限制。", await Mess("large.jpg", new byte[1000001]));
+            var other = AppFixture.Image(12, 12, ImageFormat.Jpeg);
+            Assert.Equal(other, File.ReadAllBytes(Saved(await Single("back.jpg", other))));
+            Assert.Equal(jpg, File.ReadAllBytes(Saved(reply)));
+            var text = await Single("card.txt", jpg);
+            var large = await Single("large.jpg", new byte[1000001]);
+            Assert.Equal(("上传文件扩展名是不允许的扩展名。", "上传文件大小超过限制。"), (text.GetProperty("mess").GetString(), large.GetProperty("mess").GetString()));
+            Assert.False(File.Exists(Saved(text)) || File.Exists(Saved(large)));
         }
 
         [Fact]

@@ -515,7 +515,7 @@ namespace CrossCountryApplet.Controllers
                             IsPersistent = false, // 是否记住密码
                             AllowRefresh = true,// 是否自动刷新
                         });
-                        string Token = jwt.CreateToken(0, Sms.RequestId + phone.phoneNumber);
+                        string Token = jwt.CreateToken(0, JwtHelper.Digest(Sms.RequestId + phone.phoneNumber));
                         responseModel.RequestId = Token;
                         return responseModel;
                     }
@@ -552,7 +552,7 @@ namespace CrossCountryApplet.Controllers
                 try
                 {
 
-                    if (Token == (VerificationInfo.code + VerificationInfo.phone))
+                    if (Token == JwtHelper.Digest(VerificationInfo.code + VerificationInfo.phone))
                     {
                         responseModel.Code = 200;
                         //验证码正确后操作DB
@@ -562,6 +562,11 @@ namespace CrossCountryApplet.Controllers
                         {
                             responseModel.Code = 200;
                             responseModel.Result = null;
+                        }
+                        else
+                        {
+                            responseModel.Code = Convert.ToInt32(Verification.code);
+                            responseModel.Message = Verification.msg;
                         }
                         return responseModel;
                     }

@@ -109,12 +109,12 @@ namespace CrossCountryApplet.Services
                         if (users[i].LicensePlate != null && users[i].LicensePlate != "")
                         {
                             var Platenumber = users[i].LicensePlate.Split(',');
-                            var VehicleTypeCountSplit = users[i].VehicleType.Split(',');
+                            var VehicleTypeCountSplit = users[i].VehicleType?.Split(',') ?? new string[0];
                             for (int L = 0; L < Platenumber.Count(); L++)
                             {
                                 vehicle = new Vehicle();
                                 vehicle.LicensePlate = Platenumber[L];
-                                vehicle.VehicleType = VehicleTypeCountSplit[L];
+                                vehicle.VehicleType = VehicleTypeCountSplit.ElementAtOrDefault(L);
                                 users[i].Vehicle.Add(vehicle);
                             }
                         }
@@ -592,7 +592,7 @@ namespace CrossCountryApplet.Services
                             }
                             if (user.interest != null && user.interest != ""&&user.interest != "0")
                             {
-                                if (users.interest == "0")
+                                if (users.interest == null || users.interest == "" || users.interest == "0")
                                 {
                                     users.Votes += 2;
                                     code.interest = 1;
@@ -616,6 +616,177 @@ namespace CrossCountryApplet.Services
                                     code.marriage = 1;
                                 }
                                 users.marriage = Convert.ToInt32(user.marriage);
+                            }
+                            if (user.drivingage != null && user.drivingage != "" && user.drivingage != "0")
+                            {
+                                if (users.drivingage == 0)
+                                {
+                                    users.Votes += 2;
+                                    code.drivingage = 1;
+                                }
+                                users.drivingage = Convert.ToInt32(user.drivingage);
+                            }
+                            if (user.identitydescription != null && user.identitydescription != "")
+                            {
+                                if (users.identitydescription == null || users.identitydescription == "")
+                                {
+                                    users.Votes += 2;
+                                    code.identitydescription = 1;
+                                }
+                                users.identitydescription = user.identitydescription;
+                            }
+                            if (user.crosscountrylevel != null && user.crosscountrylevel != "")
+                            {
+                                if (users.crosscountrylevel == null || users.crosscountrylevel == "")
+                                {
+                                    users.Votes += 2;
+                                    code.crosscountrylevel = 1;
+                                }
+                                users.crosscountrylevel = user.crosscountrylevel;
+                            }
+                            if (user.Offroadcirclename != null && user.Offroadcirclename != "")
+                            {
+                                if (users.Offroadcirclename == null || users.Offroadcirclename == "")
+                                {
+                                    users.Votes += 2;
+                                    code.Offroadcirclename = 1;
+                                }
+                                users.Offroadcirclename = user.Offroadcirclename;
+                            }
+                            if (user.crosscountryeventsandtimes != null && user.crosscountryeventsandtimes != "")
+                            {
+                                if (users.crosscountryeventsandtimes == null || users.crosscountryeventsandtimes == "")
+                                {
+                                    users.Votes += 2;
+                                    code.crosscountryeventsandtimes = 1;
+                                }
+                                users.crosscountryeventsandtimes = user.crosscountryeventsandtimes;
+                            }
+                            if (user.heroesmeeting != null && user.heroesmeeting != "")
+                            {
+                                if (users.heroesmeeting == null || users.heroesmeeting == "")
+                                {
+                                    users.Votes += 2;
+                                    code.heroesmeeting = 1;
+                                }
+                                users.heroesmeeting = user.heroesmeeting;
+                            }
+                            if (user.favoriteoffroadroutes != null && user.favoriteoffroadroutes != "")
+                            {
+                                if (users.favoriteoffroadroutes == null || users.favoriteoffroadroutes == "")
+                                {
+                                    users.Votes += 2;
+                                    code.favoriteoffroadroutes = 1;
+                                }
+                                users.favoriteoffroadroutes = user.favoriteoffroadroutes;
+                            }
+                            if (user.Ismodified != null && user.Ismodified != "")
+                            {
+                                if (users.Ismodified == null || users.Ismodified == "")
+                                {
+                                    users.Votes += 2;
+                                    code.Ismodified = 1;
+                                }
+                                users.Ismodified = user.Ismodified;
+                            }
+                            if (user.Insurance != null && user.Insurance != "")
+                            {
+                                if (users.Insurance == null || users.Insurance == "")
+                                {
+                                    users.Votes += 2;
+                                    code.Insurance = 1;
+                                }
+                                users.Insurance = user.Insurance;
+                            }
+                            if (user.tirebrand != null && user.tirebrand != "")
+                            {
+                                if (users.tirebrand == null || users.tirebrand == "")
+                                {
+                                    users.Votes += 2;
+                                    code.tirebrand = 1;
+                                }
+                                users.tirebrand = user.tirebrand;
+                            }
+                            if (user.oilbrand != null && user.oilbrand != "")
+                            {
+                                if (users.oilbrand == null || users.oilbrand == "")
+                                {
+                                    users.Votes += 2;
+                                    code.oilbrand = 1;
+                                }
+                                users.oilbrand = user.oilbrand;
+                            }
+                            if (user.fueladditive != null && user.fueladditive != "")
+                            {
+                                if (users.fueladditive == null || users.fueladditive == "")
+                                {
+                                    users.Votes += 2;
+                                    code.fueladditive = 1;
+                                }
+                                users.fueladditive = user.fueladditive;
+                            }
+                            if (user.uav != null && user.uav != "")
+                            {
+                                if (users.uav == null || users.uav == "")
+                                {
+                                    users.Votes += 2;
+                                    code.uav = 1;
+                                }
+                                users.uav = user.uav;
+                            }
+                            if (user.walkietalkie != null && user.walkietalkie != "")
+                            {
+                                if (users.walkietalkie == null || users.walkietalkie == "")
+                                {
+                                    users.Votes += 2;
+                                    code.walkietalkie = 1;
+                                }
+                                users.walkietalkie = user.walkietalkie;
+                            }
+                            if (user.chongfengyibrand != null && user.chongfengyibrand != "")
+                            {
+                                if (users.chongfengyibrand == null || users.chongfengyibrand == "")
+                                {
+                                    users.Votes += 2;
+                                    code.chongfengyibrand = 1;
+                                }
+                                users.chongfengyibrand = user.chongfengyibrand;
+                            }
+                            if (user.Clothingbrand != null && user.Clothingbrand != "")
+                            {
+                                if (users.Clothingbrand == null || users.Clothingbrand == "")
+                                {
+                                    users.Votes += 2;
+                                    code.Clothingbrand = 1;
+                                }
+                                users.Clothingbrand = user.Clothingbrand;
+                            }
+                            if (user.Brandofantijapaneseproducts != null && user.Brandofantijapaneseproducts != "")
+                            {
+                                if (users.Brandofantijapaneseproducts == null || users.Brandofantijapaneseproducts == "")
+                                {
+                                    users.Votes += 2;
+                                    code.Brandofantijapaneseproducts = 1;
+                                }
+                                users.Brandofantijapaneseproducts = user.Brandofantijapaneseproducts;
+                            }
+                            if (user.vehiclerecorder != null && user.vehiclerecorder != "")
+                            {
+                                if (users.vehiclerecorder == null || users.vehiclerecorder == "")
+                                {
+                                    users.Votes += 2;
+                                    code.vehiclerecorder = 1;
+                                }
+                                users.vehiclerecorder = user.vehiclerecorder;
+                            }
+                            if (user.vehiclerefrigerator != null && user.vehiclerefrigerator != "")
+                            {
+                                if (users.vehiclerefrigerator == null || users.vehiclerefrigerator == "")
+                                {
+                                    users.Votes += 2;
+                                    code.vehiclerefrigerator = 1;
+                                }
+                                users.vehiclerefrigerator = user.vehiclerefrigerator;
                             }
                             var first = _CrossCountryRepository.ModifyUserInfo<UsersCode>(code);
 
@@ -877,12 +1048,21 @@ namespace CrossCountryApplet.Services
                         }
                         if (user.vehiclerefrigerator != null && user.vehiclerefrigerator != "")
                         {
+                            if (code.vehiclerefrigerator == 0)
+                            {
+                                users.Votes += 2;
+                                code.vehiclerefrigerator = 1;
+                            }
+                            users.vehiclerefrigerator = user.vehiclerefrigerator;
+                        }
+                        if (user.walkietalkie != null && user.walkietalkie != "")
+                        {
                             if (code.walkietalkie == 0)
                             {
                                 users.Votes += 2;
                                 code.walkietalkie = 1;
                             }
-                            users.vehiclerefrigerator = user.vehiclerefrigerator;
+                            users.walkietalkie = user.walkietalkie;
                         }
                         code.id = 0;
                         code.OpenId = users.OpenId;
@@ -931,6 +1111,7 @@ namespace CrossCountryApplet.Services
                         users.Brandofantijapaneseproducts = user.Brandofantijapaneseproducts != null && user.Brandofantijapaneseproducts != "" ? user.Brandofantijapaneseproducts : users.Brandofantijapaneseproducts;
                         users.vehiclerecorder = user.vehiclerecorder != null && user.vehiclerecorder != "" ? user.vehiclerecorder : users.vehiclerecorder;
                         users.vehiclerefrigerator = user.vehiclerefrigerator != null && user.vehiclerefrigerator != "" ? user.vehiclerefrigerator : users.vehiclerefrigerator;
+                        users.walkietalkie = user.walkietalkie != null && user.walkietalkie != "" ? user.walkietalkie : users.walkietalkie;
                         var result1 = _CrossCountryRepository.Add<Users>(users);
                         return result1;
                     }
@@ -972,7 +1153,8 @@ namespace CrossCountryApplet.Services
                         Content = u.Content,
                         Image = u.Image,
                         CreateTime = u.CreateTime,
-                        OpenId = u.OpenId
+                        OpenId = u.OpenId,
+                        ForwardingNumber = u.ForwardingNumber
                     }).ToList();//查询到对应对象转换成List后给类对象赋值
                     userDynamic = dynamics[0];
                 }
@@ -1138,7 +1320,7 @@ namespace CrossCountryApplet.Services
             try
             {
                 UserImgSRepos user = new UserImgSRepos();
-                if (url.IndexOf(',') == url.LastIndexOf(','))
+                if (url.IndexOf(',') == -1)
                 {
                     var Jobj = _CrossCountryRepository.UserImgSaveUrl(url);
                     if (Jobj != null)
@@ -1214,15 +1396,7 @@ namespace CrossCountryApplet.Services
                 var data = _CrossCountryRepository.GetUsersData(f);//根据openId查询
                 if (data != null)
                 {
-                    var userslist = JsonConvert.DeserializeObject<List<Users>>(data).Select(u => new Users()//获取表中数据，并转换为对象
-                    {
-                        id = u.id,
-                        Mobile = u.Mobile,
-                        OpenId = u.OpenId,
-                        Votes = u.Votes,
-                        Name = u.Name,
-                        Image = u.Image
-                    }).ToList();
+                    var userslist = JsonConvert.DeserializeObject<List<Users>>(data);//获取表中数据，并转换为对象
                     users = userslist[0];//一个openId对应一个用户
                     if (users != null && users.OpenId != null && users.OpenId != "")//进行赋值
                     {

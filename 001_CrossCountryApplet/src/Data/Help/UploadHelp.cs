@@ -3,7 +3,7 @@
  * once, and GetPicThumbnail uses it to save at a chosen quality, falling back to the source format
  * when none exists. GetPicThumbnail fits an image inside a width-and-height box through
  * GetZoomSize and returns a new stream. UploadImage instead scales each file by a factor tied to
- * its byte size and re-encodes the result as PNG in memory.
+ * its byte size and returns the results, re-encoded as PNG in memory.
  */
 using System;
 using System.Collections.Generic;
@@ -28,10 +28,11 @@ namespace CrossCountryApplet.Data.Help
         /// <summary>
         /// Throws on an empty list. Each file is read fully into memory and scaled by 1 MiB divided
         /// by its byte length, rounded to two decimals and capped at 1, then drawn onto a new
-        /// bitmap.
+        /// bitmap. Returns one PNG stream a file, in order; the caller owns and disposes them.
         /// </summary>
-        public void UploadImage(List<IFormFile> files)
+        public List<Stream> UploadImage(List<IFormFile> files)
         {
+            List<Stream> images = new List<Stream>();
             if (files.Count == 0)
             {
                 throw new Exception("没有选择文件！");
@@ -49,15 +50,18 @@ namespace CrossCountryApplet.Data.Help
                 calculation = Math.Min(calculation, 1.0);
 
                 byte[] imgByte = new byte[file.Length];
-                file.OpenReadStream().Read(imgByte, 0, System.Convert.ToInt32(file.Length.ToString()));
-                MemoryStream stream = new MemoryStream(imgByte);
-                Image img = Image.FromStream(stream);
+                using (Stream upload = file.OpenReadStream())
+                {
+                    upload.ReadExactly(imgByte, 0, System.Convert.ToInt32(file.Length.ToString()));
+                }
+                using MemoryStream stream = new MemoryStream(imgByte);
+                using Image img = Image.FromStream(stream);
                 var Width = Convert.ToInt32(img.Width * calculation);  //上传图片的宽度
                 var Height = Convert.ToInt32(img.Height * calculation);  //上传图片的高度
                                                                          // 创建位图，宽高为结果的宽高
-                Bitmap bmp = new Bitmap(Width, Height);
+                using Bitmap bmp = new Bitmap(Width, Height);
                 // 创建画布
-                Graphics gp = Graphics.FromImage(bmp);
+                using Graphics gp = Graphics.FromImage(bmp);
 
                 // 以下两句代码，用来降低读取图片时，锯齿状内容影响画质。
                 gp.InterpolationMode = InterpolationMode.High;
@@ -79,7 +83,9 @@ namespace CrossCountryApplet.Data.Help
                     ms.Read(bmpBytes, 0, Convert.ToInt32(ms.Length));
                     iptstream = new MemoryStream(bmpBytes);
                 }
+                images.Add(iptstream);
             }
+            return images;
         }
         /// <summary>
         /// 把imageArr解码成MemoryStream

@@ -1,29 +1,31 @@
 /*
- * Issues and reads HMAC-SHA256 signed tokens whose payload holds an integer KeyId and a string
- * Code, all signed with one constant secret. Encoder builds a token and Decoder2 verifies it and
- * returns the payload as JSON text. Decoder, Decoderkey and Check all go through that same decode
- * path. Decoder and Decoderkey fall back to an empty string or null whenever parsing Decoder2's
- * output throws.
+ * Issues and reads HMAC-SHA256 signed tokens whose payload holds an integer KeyId, a string Code
+ * and an expiry three minutes on, all signed with one secret, the setting JwtSecret. Encoder
+ * builds a token and Decoder2 verifies it and returns the payload as JSON text. Decoder,
+ * Decoderkey and Check all go through that same decode path. Decoder and Decoderkey fall back to
+ * an empty string or null whenever parsing Decoder2's output throws.
  */
 using JWT;
 using JWT.Algorithms;
 using JWT.Serializers;
 using JWT.Builder;
+using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace CrossCountryApplet.Data.Models
 {
     /// <summary>
     /// The instance methods only forward to the static Encoder and Decoder2, so the class keeps no
-    /// state beyond the shared constant.
+    /// state beyond the shared secret.
     /// </summary>
     public class JwtHelper
     {
-        //密钥
-        const string secret = "<jwt-signing-secret>";
+        //密钥, set at start from the setting JwtSecret
+        public static string secret;
         /// <summary>
-        /// Thin wrapper over Encoder. The same id and code give the same token, because the payload
-        /// carries no time claim.
+        /// Thin wrapper over Encoder.
         /// </summary>
         public string  CreateToken(int id, string code)
         {
@@ -70,12 +72,13 @@ namespace CrossCountryApplet.Data.Models
 
         public static string Encoder(int id, string code)
         {
-            // The keys KeyId and Code become the JSON property names that Decoder2 later returns,
-            // and no expiry claim is added.
+            // The keys KeyId and Code become the JSON property names that Decoder2 later returns;
+            // exp makes the token expire after three minutes, as the text-message sign-in does.
             var payload = new Dictionary<string, object>
                 {
                     { "KeyId", id},
-                    { "Code", code}
+                    { "Code", code},
+                    { "exp", DateTimeOffset.UtcNow.AddMinutes(3).ToUnixTimeSeconds()}
                 };
             var enAlgorithm = new HMACSHA256Algorithm();
             var enSerializer = new JsonNetSerializer();
@@ -86,6 +89,14 @@ namespace CrossCountryApplet.Data.Models
             return token;
         }
 
+
+        /// <summary>
+        /// A digest of text keyed with the secret, for a token to carry what its reader must not see.
+        /// </summary>
+        public static string Digest(string text)
+        {
+            return Convert.ToBase64String(HMACSHA256.HashData(Encoding.UTF8.GetBytes(secret), Encoding.UTF8.GetBytes(text)));
+        }
 
         public static string Decoder2(string token)
         {

@@ -180,8 +180,8 @@ namespace CrossCountryApplet.Data.Models
                 }
                 else
                 {
-                    // Without a token, the result carries only errcode "200".
-                    iSSafetyDetection.errcode = "200";
+                    // Without a token, the result is the token reply with its errcode and errmsg.
+                    iSSafetyDetection = openid2;
                     return iSSafetyDetection;
                 }
             }
@@ -259,7 +259,7 @@ namespace CrossCountryApplet.Data.Models
             {
                 // The whole upload is buffered in memory and then posted as an
                 // application/octet-stream body.
-                var Str = file.OpenReadStream();
+                using var Str = file.OpenReadStream();
                 byte[] dataArray = null;
                 using (var ms = new System.IO.MemoryStream())
                 {
@@ -267,7 +267,6 @@ namespace CrossCountryApplet.Data.Models
                     dataArray = ms.ToArray();
                 }
                 string url = GetSafetyDetectionUrl(access_token, Apptype, 0);
-                var allBytes = file.OpenReadStream();
                 using (var httpClient = new System.Net.Http.HttpClient())
                 {
                     var content = new System.Net.Http.ByteArrayContent(dataArray);

@@ -453,7 +453,7 @@ namespace CrossCountryApplet.Data.Repositories
                 Directory.CreateDirectory(BugFilePath);
             }
             //创建WebClient实例。
-            var local = new WebClient();
+            using var local = new WebClient();
             string filename = BugFilePath + newfilName;
 
             //将图片下载到本地
@@ -465,7 +465,7 @@ namespace CrossCountryApplet.Data.Repositories
              //保存图片访问文件夹地址（文件夹 + 文件名称）
              newfilName);
             //删除文件夹内文件
-            System.IO.Directory.Delete(BugFilePath, true);
+            System.IO.File.Delete(filename);
             return imgUrl;
             #endregion
         }

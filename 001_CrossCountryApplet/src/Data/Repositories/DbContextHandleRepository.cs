@@ -74,7 +74,7 @@ namespace CrossCountryApplet.Data.Repositories
                 {
 
 
-                    func = u => u.id == Convert.ToInt32(dynamicID);
+                    func = u => int.TryParse(dynamicID, out int id) && u.id == id;
                 }
                 else
                 {
@@ -103,7 +103,7 @@ namespace CrossCountryApplet.Data.Repositories
                     userDynamic.Images = new List<string>();
                     if (userDynamic .Image!= null && userDynamic.Image != "")
                     {
-                        if (userDynamic.Image.IndexOf(",") != userDynamic.Image.LastIndexOf(","))
+                        if (userDynamic.Image.IndexOf(",") != -1)
                         {
                             userDynamic.Images = item.Image.Split(',').ToList();
                         }
@@ -277,7 +277,7 @@ namespace CrossCountryApplet.Data.Repositories
             UserDynamic dynamics = _DbContextHandle.Set<UserDynamic>().FirstOrDefault(u => u.id == dynamicId);
             List<UserVoteInfo> userVotes = _DbContextHandle.Set<UserVoteInfo>().OrderByDescending(u => u.dynamicId).ToList();
             string IsToVotes = string.Empty;
-            if (IsToVotes != null)
+            if (dynamics != null)
             {
                 if (userVotes.FirstOrDefault(u => u.OpenId == OpenId && u.ToOpenId == dynamics.OpenId) != null)
                 {

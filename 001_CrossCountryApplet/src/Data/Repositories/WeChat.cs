@@ -53,7 +53,7 @@ namespace CrossCountryApplet.Data.Repositories
             string filepath = "";
             foreach (var formFile in files)
             {
-                var fileName = Path.GetFileName(formFile.FileName.Substring(formFile.FileName.LastIndexOf(@"\") + 1));
+                var fileName = Guid.NewGuid().ToString() + "." + Path.GetFileName(formFile.FileName.Substring(formFile.FileName.LastIndexOf(@"\") + 1));
                 var filePath = basePath + fileName;
 
                 ArrayList fileTypeList = ArrayList.Adapter(fileTypes.Split(','));
@@ -68,7 +68,7 @@ namespace CrossCountryApplet.Data.Repositories
                 {
                     Mess = "上传文件扩展名是不允许的扩展名。";
                 }
-                if (formFile.Length > 0 && IsInsideFolder(basePath, filePath))
+                if (formFile.Length > 0 && formFile.Length <= maxSize && fileTypeList.Contains(fileExt) && IsInsideFolder(basePath, filePath))
                 {
                     using (var stream = new FileStream(filePath, FileMode.Create))
                     {
@@ -76,7 +76,7 @@ namespace CrossCountryApplet.Data.Repositories
                     }
                 }
             }
-            return new { code = files[0].Length, Mess, URl = filepath };
+            return new { code = files.Count > 0 ? files[0].Length : 0, Mess, URl = filepath };
         }
         private static bool IsInsideFolder(string folder, string path)
         {
@@ -94,7 +94,7 @@ namespace CrossCountryApplet.Data.Repositories
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);//创建请求对象  
                 request.Method = "GET";//请求方式  
                 request.ContentType = "text/html;charset=utf-8";
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                using HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 System.IO.Stream resStream = response.GetResponseStream();//返回结果  
                 System.IO.StreamReader sr = new System.IO.StreamReader(resStream,
                     System.Text.Encoding.UTF8);//定义输入 
@@ -111,7 +111,7 @@ namespace CrossCountryApplet.Data.Repositories
             }
             catch (Exception ex)
             {
-                return ex.ToString();
+                return JsonConvert.SerializeObject(new { data = ex.Message, success = false }, Newtonsoft.Json.Formatting.None);
             }
 
         }
@@ -124,7 +124,7 @@ namespace CrossCountryApplet.Data.Repositories
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);//创建请求对象  
                 request.Method = "GET";//请求方式  
                 request.ContentType = "text/html;charset=utf-8";
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                using HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 System.IO.Stream resStream = response.GetResponseStream();//返回结果  
                 System.IO.StreamReader sr = new System.IO.StreamReader(resStream, System.Text.Encoding.UTF8);//定义输入 
                 string str = sr.ReadToEnd();
@@ -141,7 +141,7 @@ namespace CrossCountryApplet.Data.Repositories
             }
             catch (Exception ex)
             {
-                return ex.ToString();
+                return JsonConvert.SerializeObject(new { data = ex.Message, success = false }, Newtonsoft.Json.Formatting.None);
             }
         }
     }
