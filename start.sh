@@ -3,4 +3,4 @@
 # (objects it stores go to stand-in-store/).
 . "$(dirname "$0")/scripts/services.sh"
 start_stand_in 5100 "$PWD/stand-in-store"
-dotnet run --no-build --project 001_CrossCountryApplet --urls http://127.0.0.1:5000
+dotnet run --no-build --project CrossCountryApplet --urls http://127.0.0.1:5000
