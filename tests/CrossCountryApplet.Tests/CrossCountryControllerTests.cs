@@ -208,7 +208,7 @@ namespace CrossCountryApplet.Tests
             Assert.Equal(200, sent.Code);
             var code = Regex.Match(printed.ToString(), "13800138000 .*\\{\"code\":\"([0-9]{4})\"\\}").Groups[1].Value;
             Assert.Matches("^[0-9]{4}$", code);
-            Assert.DoesNotContain(code + "13800138000", JwtHelper.Decoder2(sent.RequestId));
+            Assert.DoesNotContain(code + "13800138000", JwtHelper.DecodeJson(sent.RequestId));
 
             var wrong = code == "0000" ? "1111" : "0000";
             Assert.Equal(300, (await app.Post<List<SMS>>("SMSverificationbinding", new { phone = "13800138000", code = wrong, sent.RequestId, openId = "sms-1" })).Code);

@@ -50,7 +50,7 @@ namespace CrossCountryApplet.Tests
             Assert.Equal("123413800138000", jwt.Decoder(token));
             Assert.Equal(7, jwt.Decoderkey(token).KeyId);
             Assert.True(JwtHelper.Check(token));
-            var expires = JsonDocument.Parse(JwtHelper.Decoder2(token)).RootElement.GetProperty("exp").GetInt64();
+            var expires = JsonDocument.Parse(JwtHelper.DecodeJson(token)).RootElement.GetProperty("exp").GetInt64();
             Assert.InRange(expires - DateTimeOffset.UtcNow.ToUnixTimeSeconds(), 170, 180);
             var altered = token.Substring(0, token.Length - 2) + (token.EndsWith("AA") ? "BB" : "AA");
             Assert.Equal("", jwt.Decoder(altered));

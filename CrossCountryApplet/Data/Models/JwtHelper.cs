@@ -1,9 +1,9 @@
 /*
  * Issues and reads HMAC-SHA256 signed tokens whose payload holds an integer KeyId, a string Code
  * and an expiry three minutes on, all signed with one secret, the setting JwtSecret. Encoder
- * builds a token and Decoder2 verifies it and returns the payload as JSON text. Decoder,
+ * builds a token and DecodeJson verifies it and returns the payload as JSON text. Decoder,
  * Decoderkey and Check all go through that same decode path. Decoder and Decoderkey fall back to
- * an empty string or null whenever parsing Decoder2's output throws.
+ * an empty string or null whenever parsing DecodeJson's output throws.
  */
 using JWT;
 using JWT.Algorithms;
@@ -17,7 +17,7 @@ using System.Text;
 namespace CrossCountryApplet.Data.Models
 {
     /// <summary>
-    /// The instance methods only forward to the static Encoder and Decoder2, so the class keeps no
+    /// The instance methods only forward to the static Encoder and DecodeJson, so the class keeps no
     /// state beyond the shared secret.
     /// </summary>
     public class JwtHelper
@@ -29,8 +29,7 @@ namespace CrossCountryApplet.Data.Models
         /// </summary>
         public string  CreateToken(int id, string code)
         {
-            string TokenID = Encoder(id, code);
-            return TokenID;
+            return Encoder(id, code);
         }
 
         /// <summary>
@@ -38,14 +37,14 @@ namespace CrossCountryApplet.Data.Models
         /// </summary>
         public string Decoder(string token)
         {
-            // Decoder2 runs outside the try, so a token it cannot decode raises the library's
+            // DecodeJson runs outside the try, so a token it cannot decode raises the library's
             // exception instead of producing an empty string. Only failures of the parse below are
             // caught.
-            string token2 = Decoder2(token);
+            string json = DecodeJson(token);
             try
             {
-              P dyJson =  JSONhelper.ConvertToObject<P>(token2);
-              return dyJson.Code;
+              TokenPayload payload = JSONhelper.ConvertToObject<TokenPayload>(json);
+              return payload.Code;
             }
             catch (System.Exception)
             {
@@ -56,13 +55,12 @@ namespace CrossCountryApplet.Data.Models
         /// Follows the same path as Decoder but returns the whole parsed payload; null means the
         /// parse threw.
         /// </summary>
-        public P Decoderkey(string token)
+        public TokenPayload Decoderkey(string token)
         {
-            string token2 = Decoder2(token);
+            string json = DecodeJson(token);
             try
             {
-                P dyJson = JSONhelper.ConvertToObject<P>(token2);
-                return dyJson;
+                return JSONhelper.ConvertToObject<TokenPayload>(json);
             }
             catch (System.Exception)
             {
@@ -72,7 +70,7 @@ namespace CrossCountryApplet.Data.Models
 
         public static string Encoder(int id, string code)
         {
-            // The keys KeyId and Code become the JSON property names that Decoder2 later returns;
+            // The keys KeyId and Code become the JSON property names that DecodeJson later returns;
             // exp makes the token expire after three minutes, as the text-message sign-in does.
             var payload = new Dictionary<string, object>
                 {
@@ -83,10 +81,9 @@ namespace CrossCountryApplet.Data.Models
             var enAlgorithm = new HMACSHA256Algorithm();
             var enSerializer = new JsonNetSerializer();
             var enEncoder = new JwtBase64UrlEncoder();
-            IJwtEncoder enencoder = new JwtEncoder(enAlgorithm, enSerializer, enEncoder);
+            IJwtEncoder encoder = new JwtEncoder(enAlgorithm, enSerializer, enEncoder);
 
-            var token = enencoder.Encode(payload, secret);
-            return token;
+            return encoder.Encode(payload, secret);
         }
 
 
@@ -98,7 +95,7 @@ namespace CrossCountryApplet.Data.Models
             return Convert.ToBase64String(HMACSHA256.HashData(Encoding.UTF8.GetBytes(secret), Encoding.UTF8.GetBytes(text)));
         }
 
-        public static string Decoder2(string token)
+        public static string DecodeJson(string token)
         {
             try
             {
@@ -106,11 +103,11 @@ namespace CrossCountryApplet.Data.Models
                 var deProvider = new JWT.UtcDateTimeProvider();
                 var deValidator = new JWT.JwtValidator(deSerializer, deProvider);
                 var deEncoder = new JwtBase64UrlEncoder();
-                IJwtDecoder dedecoder = new JwtDecoder(deSerializer, deValidator, deEncoder, new HMACSHA256Algorithm());
+                IJwtDecoder decoder = new JwtDecoder(deSerializer, deValidator, deEncoder, new HMACSHA256Algorithm());
 
                 // verify: true checks the signature against the same secret Encoder signs with, so
                 // a token signed with any other key fails here.
-                return dedecoder.Decode(token, secret, verify: true);
+                return decoder.Decode(token, secret, verify: true);
             }
             catch (TokenExpiredException)
             {
@@ -136,9 +133,9 @@ namespace CrossCountryApplet.Data.Models
                 var deProvider = new JWT.UtcDateTimeProvider();
                 var deValidator = new JWT.JwtValidator(deSerializer, deProvider);
                 var deEncoder = new JwtBase64UrlEncoder();
-                IJwtDecoder dedecoder = new JwtDecoder(deSerializer, deValidator, deEncoder, new HMACSHA256Algorithm());
+                IJwtDecoder decoder = new JwtDecoder(deSerializer, deValidator, deEncoder, new HMACSHA256Algorithm());
 
-                var json = dedecoder.Decode(token, secret, verify: true);
+                decoder.Decode(token, secret, verify: true);
                 return true;
             }
             catch (TokenExpiredException)

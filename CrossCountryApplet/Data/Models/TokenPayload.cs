@@ -3,7 +3,7 @@ using OffRoadModel.Models;
 
 namespace CrossCountryApplet.Data.Models
 {
-    public class P
+    public class TokenPayload
     {
         /// <summary>
         /// 游戏Keyid

@@ -1,3 +1,0 @@
-namespace CrossCountryApplet.Data.Models
-{
-}
