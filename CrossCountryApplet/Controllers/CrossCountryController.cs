@@ -173,8 +173,8 @@ namespace CrossCountryApplet.Controllers
             {
                 try
                 {
-                    var date = _CrossCountryService.GetUserCommentData(DynamicId);
-                    if (date == null || date.Count <= 0)
+                    var data = _CrossCountryService.GetUserCommentData(DynamicId);
+                    if (data == null || data.Count <= 0)
                     {
                         responseModel.Code = 204;
                         responseModel.Message = "未查询到数据！";
@@ -182,7 +182,7 @@ namespace CrossCountryApplet.Controllers
                     else
                     {
                         responseModel.Code = 200;
-                        responseModel.Result = date;
+                        responseModel.Result = data;
                     }
                 }
                 catch (Exception ex)
@@ -259,12 +259,11 @@ namespace CrossCountryApplet.Controllers
             {
                 try
                 {
-                    int ioSok = 200;
-                    ioSok = SafetyDetectionTest(user);
-                    if (ioSok == 200)
+                    int checkCode = SafetyDetectionTest(user);
+                    if (checkCode == 200)
                     {
-                        int retult = _CrossCountryService.AddOrModifyUserInfo(user);
-                        if (retult == 0)
+                        int result = _CrossCountryService.AddOrModifyUserInfo(user);
+                        if (result == 0)
                         {
                             responseModel.Code = 204;
                             responseModel.Message = "数据有误！";
@@ -311,12 +310,11 @@ namespace CrossCountryApplet.Controllers
             {
                 try
                 {
-                    int ioSok = 200;
-                    ioSok = SafetyDetectionTest(Dynamic);
-                    if (ioSok == 200)
+                    int checkCode = SafetyDetectionTest(Dynamic);
+                    if (checkCode == 200)
                     {
-                        int retult = _CrossCountryService.AddOrModifyDynamic(Dynamic);
-                        if (retult == 0)
+                        int result = _CrossCountryService.AddOrModifyDynamic(Dynamic);
+                        if (result == 0)
                         {
                             responseModel.Code = 204;
                             responseModel.Message = "未查询到数据！";
@@ -364,8 +362,8 @@ namespace CrossCountryApplet.Controllers
             {
                 try
                 {
-                    int retult = _CrossCountryService.AddOrModifyVoteInfo(VoteInfo);
-                    if (retult == 0)
+                    int result = _CrossCountryService.AddOrModifyVoteInfo(VoteInfo);
+                    if (result == 0)
                     {
                         responseModel.Code = 204;
                         responseModel.Message = "操作失败！";
@@ -404,13 +402,13 @@ namespace CrossCountryApplet.Controllers
             {
                 try
                 {
-                    int retult = _CrossCountryService.ModifyForwardingNumber(Dynamic);
-                    if (retult == 0)
+                    int result = _CrossCountryService.ModifyForwardingNumber(Dynamic);
+                    if (result == 0)
                     {
                         responseModel.Code = 204;
                         responseModel.Message = "操作失败！";
                     }
-                    else if (retult == 200)
+                    else if (result == 200)
                     {
                         responseModel.Code = 200;
                         responseModel.Result = null;
@@ -445,12 +443,11 @@ namespace CrossCountryApplet.Controllers
             {
                 try
                 {
-                    int ioSok = 200;
-                    ioSok = SafetyDetectionTest(Comment);
-                    if (ioSok == 200)
+                    int checkCode = SafetyDetectionTest(Comment);
+                    if (checkCode == 200)
                     {
-                        int retult = _CrossCountryService.AddOrModifyUserComment(Comment);
-                        if (retult == 0)
+                        int result = _CrossCountryService.AddOrModifyUserComment(Comment);
+                        if (result == 0)
                         {
                             responseModel.Code = 204;
                             responseModel.Message = "未查询到数据！";
@@ -595,7 +592,6 @@ namespace CrossCountryApplet.Controllers
         [HttpPost]
         public ResponseModel<List<string>> UserImgSave(string Url)
         {
-            string json = string.Empty;
 
             ResponseModel<List<string>> responseModel = new ResponseModel<List<string>>();
             try
@@ -635,9 +631,8 @@ namespace CrossCountryApplet.Controllers
             {
                 try
                 {
-                    int ioSok = 200;
-                    ioSok = SafetyDetectionImg(files);
-                    if (ioSok == 200)
+                    int checkCode = SafetyDetectionImg(files);
+                    if (checkCode == 200)
                     {
                         var result = _CrossCountryService.UserImgSave(files);
                         if (result.Result.code == "200")
@@ -720,7 +715,6 @@ namespace CrossCountryApplet.Controllers
         [HttpGet]
         public ResponseModel<IsWxOpenid> GetWxOpenid(string code)
         {
-            string resdata = string.Empty;
 
             ResponseModel<IsWxOpenid> responseModel = new ResponseModel<IsWxOpenid>();
             string app_id = "YOUR_WECHAT_APP_ID";
@@ -775,12 +769,10 @@ namespace CrossCountryApplet.Controllers
         /// <returns></returns>
         public ResponseModel<List<ISSafetyDetection>> GetSafetyDetection(IScontent info, int istype, List<IFormFile> File)
         {
-            string json = string.Empty;
             ResponseModel<List<ISSafetyDetection>> responseModel = new ResponseModel<List<ISSafetyDetection>>();
             responseModel.Result = new List<ISSafetyDetection>();
             string app_id = "YOUR_WECHAT_APP_ID";
             string app_key = "YOUR_WECHAT_APP_SECRET";
-            int ioS = 0;
             try
             {
                 ISSafetyDetection TokenResult = OAuth.GettokenUrl(app_id, app_key);
@@ -788,11 +780,11 @@ namespace CrossCountryApplet.Controllers
                 {
                     if (istype == 1)
                     {
-                        ISSafetyDetection resilt = OAuth.IsOK(info, TokenResult.access_token, istype);
-                        if (resilt.errmsg == "ok")
+                        ISSafetyDetection result = OAuth.IsOK(info, TokenResult.access_token, istype);
+                        if (result.errmsg == "ok")
                         {
                             responseModel.Code = 200;
-                            responseModel.Result.Add(resilt);
+                            responseModel.Result.Add(result);
                             return responseModel;
                         }
                         else
@@ -807,17 +799,15 @@ namespace CrossCountryApplet.Controllers
                         foreach (var item in File)
                         {
                             OAuth oAuth = new OAuth();
-                            ISSafetyDetection resilt = oAuth.CheckImg(TokenResult.access_token,istype, item);
-                            if (resilt.errmsg == "ok")
+                            ISSafetyDetection result = oAuth.CheckImg(TokenResult.access_token,istype, item);
+                            if (result.errmsg == "ok")
                             {
                                 responseModel.Code = 200;
-                                ioS = 200;
-                                responseModel.Result.Add(resilt);
+                                responseModel.Result.Add(result);
                             }
                             else
                             {
                                 responseModel.Code = 409;
-                                ioS = 409;
                                 return responseModel;
                             }
                         }
@@ -855,7 +845,6 @@ namespace CrossCountryApplet.Controllers
             {
                 sb.AppendFormat("{0},{1}", item.Name, item.GetValue(info));
             }
-            var test = sb;
             IScontent scontent = new IScontent();
             scontent.content = sb.ToString();
             var result = GetSafetyDetection(scontent, 1, null);
