@@ -775,7 +775,7 @@ namespace CrossCountryApplet.Controllers
             string app_key = "YOUR_WECHAT_APP_SECRET";
             try
             {
-                ISSafetyDetection TokenResult = OAuth.GettokenUrl(app_id, app_key);
+                ISSafetyDetection TokenResult = OAuth.GetAccessToken(app_id, app_key);
                 if (TokenResult != null && TokenResult.access_token != "")
                 {
                     if (istype == 1)

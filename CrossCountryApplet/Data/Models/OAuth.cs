@@ -1,7 +1,7 @@
 /*
  * Wraps the platform's HTTP endpoints for mini-program login and content safety: it builds request
  * URLs, calls them through one shared static HttpClient and deserializes the replies into
- * IsWxOpenid or ISSafetyDetection. GettokenUrl fetches the service access token and caches it in
+ * IsWxOpenid or ISSafetyDetection. GetAccessToken fetches the service access token and caches it in
  * static fields until HasExpired reports the window closed. IsOK and CheckImg need that token to
  * post text or image content to the check endpoint chosen by a type number. Every call blocks on
  * .Result, so each method returns only after the remote reply has been read.
@@ -73,7 +73,7 @@ namespace CrossCountryApplet.Data.Models
         /// <summary>
         /// 安全校验url
         /// </summary>
-        static string GetSafetyDetectionUrl(string appid, string appSecret)
+        static string GetAccessTokenUrl(string appid, string appSecret)
         {
             try
             {
@@ -91,7 +91,7 @@ namespace CrossCountryApplet.Data.Models
         /// <summary>
         /// 安全校验url
         /// </summary>
-        static string GetSafetyDetectionUrl(string access_token, int contType, int dis)
+        static string GetSafetyDetectionUrl(string access_token, int contType)
         {
             try
             {
@@ -130,9 +130,8 @@ namespace CrossCountryApplet.Data.Models
 
                 // Blocks until the code-to-session reply body is read; the client's login code is
                 // exchanged here for the user's openid.
-                string openid = httpClient.GetAsync(url).Result.Content.ReadAsStringAsync().Result;
-                isWxOpenid = JsonConvert.DeserializeObject<IsWxOpenid>(openid);
-                string user = string.Empty;
+                string reply = httpClient.GetAsync(url).Result.Content.ReadAsStringAsync().Result;
+                isWxOpenid = JsonConvert.DeserializeObject<IsWxOpenid>(reply);
                 // A missing or empty openid marks the result 401, otherwise 200. All other reply
                 // fields pass through as deserialized.
                 if (isWxOpenid.openid == null || isWxOpenid.openid == "")
@@ -163,25 +162,24 @@ namespace CrossCountryApplet.Data.Models
             {
                 // Fetches a new token on every call, without reading or updating the cached
                 // mAccessToken.
-                string url = GetSafetyDetectionUrl(appid, appSecret);
-                string openid = httpClient.GetAsync(url).Result.Content.ReadAsStringAsync().Result;
-                ISSafetyDetection openid2 = JsonConvert.DeserializeObject<ISSafetyDetection>(openid);
-                string user = string.Empty;
+                string url = GetAccessTokenUrl(appid, appSecret);
+                string reply = httpClient.GetAsync(url).Result.Content.ReadAsStringAsync().Result;
+                ISSafetyDetection tokenReply = JsonConvert.DeserializeObject<ISSafetyDetection>(reply);
                 // With a token, it returns the text check's reply to a fixed sample string, not to
                 // any user content.
-                if (openid2.access_token != null && openid2.access_token != "")
+                if (tokenReply.access_token != null && tokenReply.access_token != "")
                 {
                     byte[] bytes = Encoding.UTF8.GetBytes("{ \"content\":\"hello world!\" }");
                     var result = new ByteArrayContent(bytes);
-                    string url2 = GetSafetyDetectionUrl(openid2.access_token, 1, 0);
-                    string openid3 = httpClient.PostAsync(url2, result).Result.Content.ReadAsStringAsync().Result;
-                    iSSafetyDetection = JsonConvert.DeserializeObject<ISSafetyDetection>(openid3);
+                    string url2 = GetSafetyDetectionUrl(tokenReply.access_token, 1);
+                    string checkReply = httpClient.PostAsync(url2, result).Result.Content.ReadAsStringAsync().Result;
+                    iSSafetyDetection = JsonConvert.DeserializeObject<ISSafetyDetection>(checkReply);
                     return iSSafetyDetection;
                 }
                 else
                 {
                     // Without a token, the result is the token reply with its errcode and errmsg.
-                    iSSafetyDetection = openid2;
+                    iSSafetyDetection = tokenReply;
                     return iSSafetyDetection;
                 }
             }
@@ -194,7 +192,7 @@ namespace CrossCountryApplet.Data.Models
         /// <summary>
         /// 调取token
         /// </summary>
-        public static ISSafetyDetection GettokenUrl(string appid, string appSecret)
+        public static ISSafetyDetection GetAccessToken(string appid, string appSecret)
         {
             ISSafetyDetection iSSafetyDetection = new ISSafetyDetection();
             try
@@ -204,9 +202,9 @@ namespace CrossCountryApplet.Data.Models
                 // the first call after that.
                 if (string.IsNullOrEmpty(mAccessToken) || HasExpired())
                 {
-                    string url1 = GetSafetyDetectionUrl(appid, appSecret);
-                    string openid = httpClient.GetAsync(url1).Result.Content.ReadAsStringAsync().Result;
-                    iSSafetyDetection = JsonConvert.DeserializeObject<ISSafetyDetection>(openid);
+                    string url = GetAccessTokenUrl(appid, appSecret);
+                    string reply = httpClient.GetAsync(url).Result.Content.ReadAsStringAsync().Result;
+                    iSSafetyDetection = JsonConvert.DeserializeObject<ISSafetyDetection>(reply);
 
                     // The timestamp is set even when the reply lacks a token, but mAccessToken is
                     // then null or empty, so the next call fetches again.
@@ -240,9 +238,9 @@ namespace CrossCountryApplet.Data.Models
                 // image check.
                 byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(scontent));
                 var result = new ByteArrayContent(bytes);
-                string url = GetSafetyDetectionUrl(access_token, Apptype, 0);
-                string openid = httpClient.PostAsync(url, result).Result.Content.ReadAsStringAsync().Result;
-                iSSafetyDetection = JsonConvert.DeserializeObject<ISSafetyDetection>(openid);
+                string url = GetSafetyDetectionUrl(access_token, Apptype);
+                string reply = httpClient.PostAsync(url, result).Result.Content.ReadAsStringAsync().Result;
+                iSSafetyDetection = JsonConvert.DeserializeObject<ISSafetyDetection>(reply);
                 return iSSafetyDetection;
             }
             catch (Exception ex)
@@ -259,22 +257,21 @@ namespace CrossCountryApplet.Data.Models
             {
                 // The whole upload is buffered in memory and then posted as an
                 // application/octet-stream body.
-                using var Str = file.OpenReadStream();
+                using var upload = file.OpenReadStream();
                 byte[] dataArray = null;
                 using (var ms = new System.IO.MemoryStream())
                 {
-                    Str.CopyTo(ms);
+                    upload.CopyTo(ms);
                     dataArray = ms.ToArray();
                 }
-                string url = GetSafetyDetectionUrl(access_token, Apptype, 0);
+                string url = GetSafetyDetectionUrl(access_token, Apptype);
                 using (var httpClient = new System.Net.Http.HttpClient())
                 {
                     var content = new System.Net.Http.ByteArrayContent(dataArray);
                     content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
                     var response = httpClient.PostAsync(url, content).Result;
-                    var result3 = response.Content.ReadAsStringAsync().Result;
-                    var resultJson = new ISSafetyDetection();
-                    resultJson = JsonConvert.DeserializeObject<ISSafetyDetection>(result3);
+                    var reply = response.Content.ReadAsStringAsync().Result;
+                    var resultJson = JsonConvert.DeserializeObject<ISSafetyDetection>(reply);
                     return resultJson;
                 }
 
