@@ -413,7 +413,7 @@ namespace CrossCountryApplet.Services
                     {
                         item.ForwardingNumber += 1;
                     }
-                    var result = _CrossCountryRepository.ModifyUserInfo<UserDynamic>(@dynamic[0]);
+                    var result = _CrossCountryRepository.Modify<UserDynamic>(@dynamic[0]);
                     if (result > 0)
                     {
                         return 200;
@@ -788,7 +788,7 @@ namespace CrossCountryApplet.Services
                                 }
                                 users.vehiclerefrigerator = user.vehiclerefrigerator;
                             }
-                            var first = _CrossCountryRepository.ModifyUserInfo<UsersCode>(code);
+                            var first = _CrossCountryRepository.Modify<UsersCode>(code);
 
                     }
                     else //第一次修改
@@ -1069,7 +1069,7 @@ namespace CrossCountryApplet.Services
                          var addcode = _CrossCountryRepository.Add<UsersCode>(code);
                     }
                    
-                    var result1 = _CrossCountryRepository.ModifyUserInfo<Users>(users);
+                    var result1 = _CrossCountryRepository.Modify<Users>(users);
                     return result1;
                 }
                 else
@@ -1166,7 +1166,7 @@ namespace CrossCountryApplet.Services
                     userDynamic.Content = Dynamic.Content != null && Dynamic.Content != "" ? Dynamic.Content : userDynamic.Content;
                     userDynamic.CreateTime = userDynamic.CreateTime;
                     userDynamic.OpenId = Dynamic.OpenId != null && Dynamic.OpenId != "" ? Dynamic.OpenId : userDynamic.OpenId;
-                    var result1 = _CrossCountryRepository.ModifyUserInfo<UserDynamic>(userDynamic);
+                    var result1 = _CrossCountryRepository.Modify<UserDynamic>(userDynamic);
                     return result1;
                 }
                 else
@@ -1228,7 +1228,7 @@ namespace CrossCountryApplet.Services
                     userComment.Content = comment.Content != null && comment.Content != "" ? comment.Content : userComment.Content;
                     userComment.OpenId = comment.OpenId != null && comment.OpenId != "" ? comment.OpenId : userComment.OpenId;
                     userComment.Dynamic = comment.Dynamic != null && comment.Dynamic != "" ? comment.Dynamic : userComment.Dynamic;
-                    var result1 = _CrossCountryRepository.ModifyUserInfo<UserComment>(userComment);
+                    var result1 = _CrossCountryRepository.Modify<UserComment>(userComment);
                     return result1;
                 }
                 else
@@ -1404,7 +1404,7 @@ namespace CrossCountryApplet.Services
                         users.Mobile = verificationInfo.phone;
                         users.OpenId = users.OpenId;
                     }
-                    var result = _CrossCountryRepository.ModifyUserInfo<Users>(users);
+                    var result = _CrossCountryRepository.Modify<Users>(users);
                     if (result > 0)//返回结果
                     {
                         verification.code = Convert.ToString(200);
@@ -1474,7 +1474,7 @@ namespace CrossCountryApplet.Services
                         {
                             item.ToVotes = item.ToVotes + 1;//被点赞数量加1
                             item.Votes = item.Votes - 1;//点赞数量减去1
-                            result = _CrossCountryRepository.ModifyUserInfo<Users>(item);
+                            result = _CrossCountryRepository.Modify<Users>(item);
 
                         }
                     }

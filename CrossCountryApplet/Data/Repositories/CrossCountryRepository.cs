@@ -49,7 +49,6 @@ namespace CrossCountryApplet.Data.Repositories
             )
         {
             _configuration = configuration;
-            var tencentCloudSMSAppIDList = _configuration.GetConnectionString("ConnectionStrings");
 
             _DbContextHandle = IDbContextHandleRepository;
 
@@ -133,12 +132,12 @@ namespace CrossCountryApplet.Data.Repositories
         /// <summary>
         /// 用户点赞
         /// </summary>
-        public string GetIstoVotes(int did, string oid)
+        public string GetIstoVotes(int dynamicId, string OpenId)
         {
             try
             {
-                string Look = _DbContextHandle.GetIstoVotes(did, oid);
-                return Look;
+                string result = _DbContextHandle.GetIstoVotes(dynamicId, OpenId);
+                return result;
             }
             catch (Exception EX)
             {
@@ -174,16 +173,16 @@ namespace CrossCountryApplet.Data.Repositories
 
         #region 数据修改
         /// <summary>
-        /// 修改用户信息
+        /// 修改
         /// </summary>
         /// <typeparam name="T"></typeparam>
-        /// <param name="user"></param>
+        /// <param name="entity"></param>
         /// <returns></returns>
-        public int ModifyUserInfo<T>(T user) where T : class
+        public int Modify<T>(T entity) where T : class
         {
             try
             {
-                int result = _DbContextHandle.Modified(user);
+                int result = _DbContextHandle.Modified(entity);
                 return result;
             }
             catch (Exception EX)
@@ -198,13 +197,13 @@ namespace CrossCountryApplet.Data.Repositories
         /// 添加
         /// </summary>
         /// <typeparam name="T"></typeparam>
-        /// <param name="user"></param>
+        /// <param name="entity"></param>
         /// <returns></returns>
-        public int Add<T>(T user) where T : class
+        public int Add<T>(T entity) where T : class
         {
             try
             {
-                int result = _DbContextHandle.Add(user);
+                int result = _DbContextHandle.Add(entity);
                 return result;
             }
             catch (Exception EX)
@@ -237,7 +236,6 @@ namespace CrossCountryApplet.Data.Repositories
 
                 var common = _DbContextHandle.AuthenticationSMS(phoneNumber, SmsTemplateCode, ParamDict);
                 respnseCommon.Code = Code;
-                respnseCommon.Common = new Aliyun.Acs.Core.CommonResponse();
                 respnseCommon.Common = common;
                 return respnseCommon;
             }
@@ -309,53 +307,43 @@ namespace CrossCountryApplet.Data.Repositories
             var accessKeySecret = _configuration.GetConnectionString("accessKeySecret");
             var bucketName = _configuration.GetConnectionString("bucketName");
             var objectName = _configuration.GetConnectionString("objectName");
-            var objectMp4Name = _configuration.GetConnectionString("objectMp4Name");
-            var localFilename = _configuration.GetConnectionString("localFilename");
             var client = new Aliyun.OSS.OssClient(endpoint, accessKeyId, accessKeySecret);
 
             //k图片地址
-            string BugFilePath = string.Empty;
+            string folderPath = string.Empty;
             try
             {
-                //计算图片大小
-                long size = files.Sum(f => f.Length);
-
                 //计算图片大小是否符合要求（1M）
-                int sumTmp = 1048576 + 1;
+                int maxSize = 1048576 + 1;
 
                 //循环图片
                 foreach (var photo in files)
                 {
                     //判断是否符合大小
-                    if (photo.Length == 0 || photo.Length > sumTmp) return null;
+                    if (photo.Length == 0 || photo.Length > maxSize) return null;
                     if (photo.Length > 0)
                     {
                         //文件夹内名称
-                        string newfileNamee = Guid.NewGuid().ToString()
+                        string newFileName = Guid.NewGuid().ToString()
                             + "." + Path.GetFileName(photo.FileName);
 
                         //新文件名                  
-                        BugFilePath = string.Format("/Images/", photo.FileName);
-
-                        //新文件夹路径
-                        string files_url = string.Format("/Images/{0}", newfileNamee);
+                        folderPath = "/Images/";
 
                         //getRoot目录+构建文件地址
                         string rootPath = _hostingEnvironment.ContentRootPath;
-                        var ObjFolder = objectName + newfileNamee;
+                        var objectKey = objectName + newFileName;
 
                         //完整文件夹地址
-                        BugFilePath = rootPath + BugFilePath;
+                        folderPath = rootPath + folderPath;
 
                         //文件夹不存在则新建
-                        if (!Directory.Exists(BugFilePath))
+                        if (!Directory.Exists(folderPath))
                         {
-                            Directory.CreateDirectory(BugFilePath);
+                            Directory.CreateDirectory(folderPath);
                         }
-                        //计算图片大小
-                        long fileSize = photo.Length;
                         //完整文件目录地址（文件夹路径+文件名称）
-                        string filename = BugFilePath + newfileNamee;
+                        string filename = folderPath + newFileName;
                         //新建文件流
                         using (FileStream fs = System.IO.File.Create(filename))
                         {
@@ -364,12 +352,11 @@ namespace CrossCountryApplet.Data.Repositories
                             //刷新
                             fs.Flush();
                         }
-                        var localFilePath = filename;
                         //阿里云OSS推送图片
-                        var result = client.PutObject(bucketName, ObjFolder, localFilePath);
+                        client.PutObject(bucketName, objectKey, filename);
                         string imgUrl = string.Format("https://bucket.oss.example/ApiTest_Image/{0}",
                         //保存图片访问文件夹地址（文件夹 + 文件名称）
-                        newfileNamee);
+                        newFileName);
                         //保存图片链接集合
                         listImgUrl.Add(imgUrl);
                     }
@@ -389,14 +376,11 @@ namespace CrossCountryApplet.Data.Repositories
             var accessKeySecret = _configuration.GetConnectionString("accessKeySecret");
             var bucketName = _configuration.GetConnectionString("bucketName");
             var objectName = _configuration.GetConnectionString("objectName");
-            var objectMp4Name = _configuration.GetConnectionString("objectMp4Name");
-            var localFilename = _configuration.GetConnectionString("localFilename");
             var client = new Aliyun.OSS.OssClient(endpoint, accessKeyId, accessKeySecret);
-            var OssName = objectName + fileName;
             //获取url图片名
             try
             {
-                string key = OssName;
+                string key = objectName + fileName;
                 //删除图片
                 client.DeleteObject(bucketName, key);
                 return 1;
@@ -422,48 +406,41 @@ namespace CrossCountryApplet.Data.Repositories
             var accessKeySecret = _configuration.GetConnectionString("accessKeySecret");
             var bucketName = _configuration.GetConnectionString("bucketName");
             var objectName = _configuration.GetConnectionString("objectName");
-            var objectMp4Name = _configuration.GetConnectionString("objectMp4Name");
-            var localFilename = _configuration.GetConnectionString("localFilename");
             var client = new Aliyun.OSS.OssClient(endpoint, accessKeyId, accessKeySecret);
             #endregion
             var imgUrl = "";
             //万一字符串为空则为空
             if (url == string.Empty) return null;
             #region 转换
-            imgUrl = "200";
-            string newfileNameData = string.Empty;
             //生成完整文件名
-            RandomNumberGenerator r = System.Security.Cryptography.RandomNumberGenerator.Create();
-            newfileNameData = RandomNumberGenerator.GetInt32(int.MaxValue).ToString();
+            string newfileNameData = RandomNumberGenerator.GetInt32(int.MaxValue).ToString();
             //截取后缀名
-            string ex = System.IO.Path.GetExtension(url);
+            string extension = System.IO.Path.GetExtension(url);
             //文件名
-            string newfilName = "Battle_sickness" + System.DateTime.Now.ToString("yyyyMMddmmhhssmmss") + System.DateTime.Now.ToString("yyyyMMddmmhhssmmss") + newfileNameData + ex;
-            newfilName = newfilName.Replace(' ', '—');
+            string newFileName = "Battle_sickness" + System.DateTime.Now.ToString("yyyyMMddmmhhssmmss") + System.DateTime.Now.ToString("yyyyMMddmmhhssmmss") + newfileNameData + extension;
+            newFileName = newFileName.Replace(' ', '—');
             //存入OSS地址
-            var ObjFolder = objectName + newfilName;
+            var objectKey = objectName + newFileName;
 
             ///文件夹路径
             string rootPath = _hostingEnvironment.ContentRootPath;
-            string BugFilePath = string.Format("/Images/", newfilName);
-            BugFilePath = rootPath + BugFilePath;
+            string folderPath = rootPath + "/Images/";
             //创建文件夹
-            if (!Directory.Exists(BugFilePath))
+            if (!Directory.Exists(folderPath))
             {
-                Directory.CreateDirectory(BugFilePath);
+                Directory.CreateDirectory(folderPath);
             }
             //创建WebClient实例。
-            using var local = new WebClient();
-            string filename = BugFilePath + newfilName;
+            using var webClient = new WebClient();
+            string filename = folderPath + newFileName;
 
             //将图片下载到本地
-            local.DownloadFile(url, filename);
-            var localFilePath = filename;
+            webClient.DownloadFile(url, filename);
             //推送阿里云个人对象oss（存储空间名，APP推送的自定义路径，文件夹内文件）
-            var result = client.PutObject(bucketName, ObjFolder, localFilePath);
+            client.PutObject(bucketName, objectKey, filename);
             imgUrl = string.Format("https://bucket.oss.example/ApiTest_Image/{0}",
              //保存图片访问文件夹地址（文件夹 + 文件名称）
-             newfilName);
+             newFileName);
             //删除文件夹内文件
             System.IO.File.Delete(filename);
             return imgUrl;

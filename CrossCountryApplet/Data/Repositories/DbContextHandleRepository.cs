@@ -44,12 +44,12 @@ namespace CrossCountryApplet.Data.Repositories
             {
                 _DbContextHandle = _OffRoadModelContext;
                 List<T> list = func == null
-                    ? _DbContextHandle.Set<T>().AsNoTracking().ToList() ?? null
-                    : _DbContextHandle.Set<T>().Where(func).AsNoTracking().ToList() ?? null;
+                    ? _DbContextHandle.Set<T>().AsNoTracking().ToList()
+                    : _DbContextHandle.Set<T>().Where(func).AsNoTracking().ToList();
                 if (list != null && list.Count > 0)
                 {
-                    string JSONgoodsType = JsonConvert.SerializeObject(list);
-                    return JSONgoodsType;
+                    string json = JsonConvert.SerializeObject(list);
+                    return json;
                 }
                 return null;
             }
@@ -117,22 +117,22 @@ namespace CrossCountryApplet.Data.Repositories
                     {
                         userDynamic.Images.Add(item.Image);
                     }
-                    Expression<Func<UserVoteInfo, bool>> userVote = u => (u.dynamicId == Convert.ToInt32(item.id));
+                    Expression<Func<UserVoteInfo, bool>> userVote = u => (u.dynamicId == item.id);
                     userDynamic.num = GetCount<UserVoteInfo>(userVote);
                     userDynamics.Add(userDynamic);
                 }
                 userDynamics = userDynamics.OrderByDescending(u => u.num).ToList();
-                int indexs = 1;
+                int ranking = 1;
                 foreach (var item in userDynamics)
                 {
-                    item.Ranking = indexs;
-                    indexs++;
+                    item.Ranking = ranking;
+                    ranking++;
                 }
-                List<_UserDynamic> T = userDynamics.Where(func).Skip(pageIndex).Take(pageSize).ToList();
-                if (T != null && T.Count > 0)
+                List<_UserDynamic> page = userDynamics.Where(func).Skip(pageIndex).Take(pageSize).ToList();
+                if (page != null && page.Count > 0)
                 {
-                    string JSONgoodsType = JsonConvert.SerializeObject(T);
-                    return JSONgoodsType;
+                    string json = JsonConvert.SerializeObject(page);
+                    return json;
                 }
                 return null;
             }
@@ -147,10 +147,10 @@ namespace CrossCountryApplet.Data.Repositories
             _DbContextHandle = _OffRoadModelContext;
             try
             {
-                List<UserDynamic> T = _DbContextHandle.Set<UserDynamic>().Where(f).ToList();
+                List<UserDynamic> userDynamics = _DbContextHandle.Set<UserDynamic>().Where(f).ToList();
                 List<DynamicList> dynamics = new List<DynamicList>();
                 DynamicList dynamicList = new DynamicList();
-                foreach (var item in T)
+                foreach (var item in userDynamics)
                 {
                     dynamicList = new DynamicList();
                     dynamicList.Content = item.Content;
@@ -170,7 +170,7 @@ namespace CrossCountryApplet.Data.Repositories
                     {
                         dynamicList.Image = item.Image;
                     }
-                    Expression<Func<UserVoteInfo, bool>> userVote = u => (u.dynamicId == Convert.ToInt32(item.id));
+                    Expression<Func<UserVoteInfo, bool>> userVote = u => (u.dynamicId == item.id);
                     dynamicList.Votes = GetCount<UserVoteInfo>(userVote);
                     dynamics.Add(dynamicList);
                 }
@@ -202,7 +202,7 @@ namespace CrossCountryApplet.Data.Repositories
             {
                 _DbContextHandle = _OffRoadModelContext;
                 List<RankingList> rankings = new List<RankingList>();
-                List<Users> user = _DbContextHandle.Set<Users>().OrderByDescending(u => u.id).ToList();
+                List<Users> allUsers = _DbContextHandle.Set<Users>().OrderByDescending(u => u.id).ToList();
                 List<UserVoteInfo> userVotes = _DbContextHandle.Set<UserVoteInfo>().OrderByDescending(u => u.dynamicId).ToList();
                 List<UserDynamic> userDynamics = _DbContextHandle.Set<UserDynamic>().OrderByDescending(u => u.CreateTime).ToList();
                 List<RankingList> rankingLists = new List<RankingList>();
@@ -213,8 +213,8 @@ namespace CrossCountryApplet.Data.Repositories
                     ran.Image = new List<string>();
                     if (item.Image != null && item.Image != "")
                     {
-                        string[] imagel = item.Image.Split(',');
-                        ran.Image.Add(imagel[0]);
+                        string[] images = item.Image.Split(',');
+                        ran.Image.Add(images[0]);
                     }
                     else
                     {
@@ -223,7 +223,7 @@ namespace CrossCountryApplet.Data.Repositories
                     
                     ran.CreateTime = item.CreateTime.ToString("yyyy-MM-dd HH:mm");
                     ran.dynamicId = item.id;
-                    Users users = user.FirstOrDefault(u => u.OpenId == ran.OpenId);
+                    Users users = allUsers.FirstOrDefault(u => u.OpenId == ran.OpenId);
                     if (users != null)
                     {
                         ran.Name = users.Name;
@@ -243,12 +243,12 @@ namespace CrossCountryApplet.Data.Repositories
                         item.IsToVotes = 1;
                     }
                 }
-                int indexs = 1;
+                int ranking = 1;
                 rankingLists = rankingLists.OrderByDescending(u => u.Votes).ToList();
                 foreach (var item in rankingLists)
                 {
-                    item.Ranking = indexs;
-                    indexs++;
+                    item.Ranking = ranking;
+                    ranking++;
                 }
                 if (rankingLists != null && rankingLists.Count > 0)
                 {
@@ -296,12 +296,12 @@ namespace CrossCountryApplet.Data.Repositories
             {
                 _DbContextHandle = _OffRoadModelContext;
                 IQueryable<T> query = func == null
-                    ? _DbContextHandle.Set<T>().OrderByDescending(orderfunc).Skip(PageIndex).Take(PageSize).AsNoTracking() ?? null
-                    : _DbContextHandle.Set<T>().Where(func).OrderByDescending(orderfunc).Skip(PageIndex).Take(PageSize).AsNoTracking() ?? null;
+                    ? _DbContextHandle.Set<T>().OrderByDescending(orderfunc).Skip(PageIndex).Take(PageSize).AsNoTracking()
+                    : _DbContextHandle.Set<T>().Where(func).OrderByDescending(orderfunc).Skip(PageIndex).Take(PageSize).AsNoTracking();
                 if (query != null && query.ToList().Count > 0)
                 {
-                    string JSONgoodsType = JsonConvert.SerializeObject(query.First());
-                    return JSONgoodsType;
+                    string json = JsonConvert.SerializeObject(query.First());
+                    return json;
                 }
                 return null;
             }
@@ -334,15 +334,14 @@ namespace CrossCountryApplet.Data.Repositories
         /// 修改
         /// </summary>
         /// <typeparam name="T"></typeparam>
-        /// <param name="Date"></param>
+        /// <param name="entity"></param>
         /// <returns></returns>
-        public int Modified<T>(T Date) where T : class
+        public int Modified<T>(T entity) where T : class
         {
             try
             {
                 _DbContextHandle = _OffRoadModelContext;
-                T addObj = Date;
-                _DbContextHandle.Entry<T>(addObj).State = EntityState.Modified;
+                _DbContextHandle.Entry<T>(entity).State = EntityState.Modified;
                 _DbContextHandle.SaveChanges();
                 return 1;
             }
@@ -355,16 +354,15 @@ namespace CrossCountryApplet.Data.Repositories
         /// 添加
         /// </summary>
         /// <typeparam name="T"></typeparam>
-        /// <param name="Date"></param>
+        /// <param name="entity"></param>
         /// <returns></returns>
-        public int Add<T>(T Date) where T : class
+        public int Add<T>(T entity) where T : class
         {
             try
             {
                 _DbContextHandle = _OffRoadModelContext;
-                T addObj = Date;
-                _DbContextHandle.Add<T>(addObj);
-                _DbContextHandle.Entry<T>(addObj).State = EntityState.Added;
+                _DbContextHandle.Add<T>(entity);
+                _DbContextHandle.Entry<T>(entity).State = EntityState.Added;
                 _DbContextHandle.SaveChanges();
                 return 1;
             }

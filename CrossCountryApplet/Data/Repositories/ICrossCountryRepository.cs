@@ -34,15 +34,15 @@ namespace CrossCountryApplet.Data.Repositories
 
         int GetCount<T>(Expression<Func<T, bool>> whereLambda) where T : class;
 
-        int ModifyUserInfo<T>(T user) where T : class;
+        int Modify<T>(T entity) where T : class;
 
         /// <summary>
         /// 返回排序的id
         /// </summary>
         /// <typeparam name="T"></typeparam>
-        /// <param name="Date"></param>
+        /// <param name="entity"></param>
         /// <returns></returns>
-        int Add<T>(T Date) where T : class;
+        int Add<T>(T entity) where T : class;
 
         string GetIstoVotes(int dynamicId, string OpenId);
 

@@ -31,11 +31,11 @@ namespace CrossCountryApplet.Data.Repositories
         /// </summary>
         /// <typeparam name="T"></typeparam>
         /// <param name="func">lamda条件查询</param>
-        /// <param name="fuucorder">按时间正序或倒序</param>
+        /// <param name="orderfunc">按时间正序或倒序</param>
         /// <param name="PageIndex">页索引</param>
         /// <param name="PageSize">页大小</param>
         /// <returns></returns>
-        string GetFirstQuery<T>(Expression<Func<T, bool>> func, Expression<Func<T, DateTime?>> fuucorder, int PageIndex,int PageSize)
+        string GetFirstQuery<T>(Expression<Func<T, bool>> func, Expression<Func<T, DateTime?>> orderfunc, int PageIndex,int PageSize)
             where T : class;
 
         /// <summary>
@@ -65,8 +65,8 @@ namespace CrossCountryApplet.Data.Repositories
         /// <param name="func">lamda表达式查询条件</param>
         /// <returns></returns>
         int GetCount<T>(Expression<Func<T, bool>> func) where T : class;
-        int Modified<T>(T Date) where T : class;
-        int Add<T>(T Date) where T : class;
+        int Modified<T>(T entity) where T : class;
+        int Add<T>(T entity) where T : class;
         string GetIstoVotes(int dynamicId, string OpenId);
         Aliyun.Acs.Core.CommonResponse AuthenticationSMS(string phoneNumber, string templateCode, Dictionary<string, string> templateParam, string outId = "SytaTra");
     }
