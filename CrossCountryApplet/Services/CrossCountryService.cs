@@ -293,9 +293,9 @@ namespace CrossCountryApplet.Services
             try
             {
                 System.Linq.Expressions.Expression<System.Func<UserComment, bool>> count;
-                RespnseDynamic respnse = new RespnseDynamic();
-                respnse.dynamic = new List<@dynamic>();
-                respnse.user = new List<UserInfo>();
+                RespnseDynamic response = new RespnseDynamic();
+                response.dynamic = new List<@dynamic>();
+                response.user = new List<UserInfo>();
                 int dynamicid = 0;
                 var oid = string.Empty;
                 var data = _CrossCountryRepository.GetUserDynamic(dynamicID, OpenId, pageIndex, pageSize);
@@ -321,7 +321,7 @@ namespace CrossCountryApplet.Services
                         dynamicid = item.DY_dynamicId;
                         oid = item.DY_OpenId;
                     }
-                    respnse.dynamic = dynamic;
+                    response.dynamic = dynamic;
                     System.Linq.Expressions.Expression<System.Func<Users, bool>> Vehiclef = f => f.OpenId == oid;
                     var data2 = _CrossCountryRepository.GetUsersData(Vehiclef);
                     if (data2 != null)
@@ -366,12 +366,12 @@ namespace CrossCountryApplet.Services
                             vehiclerefrigerator = u.vehiclerefrigerator,
                             walkietalkie = u.walkietalkie
                         }).ToList();
-                        respnse.user = users;
+                        response.user = users;
 
                     }
-                    respnse.Openid = OpenId;
-                    respnse.IstoVotes = _CrossCountryRepository.GetIstoVotes(dynamicid, OpenId);
-                    return respnse;
+                    response.Openid = OpenId;
+                    response.IstoVotes = _CrossCountryRepository.GetIstoVotes(dynamicid, OpenId);
+                    return response;
                 }
                 else
                 {
@@ -395,7 +395,6 @@ namespace CrossCountryApplet.Services
             try
             {
                 System.Linq.Expressions.Expression<System.Func<UserDynamic, bool>> f = u => u.id == ForwardingNumber.DynamicId;
-                string json = string.Empty;
 
                 var data = _CrossCountryRepository.GetUserDynamic(f);
                 if (data != null)
@@ -788,7 +787,7 @@ namespace CrossCountryApplet.Services
                                 }
                                 users.vehiclerefrigerator = user.vehiclerefrigerator;
                             }
-                            var first = _CrossCountryRepository.Modify<UsersCode>(code);
+                            _CrossCountryRepository.Modify<UsersCode>(code);
 
                     }
                     else //第一次修改
@@ -1066,7 +1065,7 @@ namespace CrossCountryApplet.Services
                         }
                         code.id = 0;
                         code.OpenId = users.OpenId;
-                         var addcode = _CrossCountryRepository.Add<UsersCode>(code);
+                         _CrossCountryRepository.Add<UsersCode>(code);
                     }
                    
                     var result1 = _CrossCountryRepository.Modify<Users>(users);
@@ -1164,7 +1163,6 @@ namespace CrossCountryApplet.Services
                     userDynamic.id = Dynamic.id;//赋值对应需要修改的字段，没有修改内容则赋值原数据
                     userDynamic.Image = Dynamic.Image != null && Dynamic.Image != "" ? Dynamic.Image : userDynamic.Image;
                     userDynamic.Content = Dynamic.Content != null && Dynamic.Content != "" ? Dynamic.Content : userDynamic.Content;
-                    userDynamic.CreateTime = userDynamic.CreateTime;
                     userDynamic.OpenId = Dynamic.OpenId != null && Dynamic.OpenId != "" ? Dynamic.OpenId : userDynamic.OpenId;
                     var result1 = _CrossCountryRepository.Modify<UserDynamic>(userDynamic);
                     return result1;
@@ -1266,19 +1264,18 @@ namespace CrossCountryApplet.Services
         {
             try
             {
-                UserImgSRepos user = new UserImgSRepos();
-                var Jobj = _CrossCountryRepository.UserImgSave(file);
-                if (Jobj != null)
+                UserImgSRepos images = new UserImgSRepos();
+                var urls = _CrossCountryRepository.UserImgSave(file);
+                if (urls != null)
                 {
-                    user.UserImgUrl = new List<string>();
-                    user.UserImgUrl = Jobj;
-                    user.code = Convert.ToString(200);
-                    return user;
+                    images.UserImgUrl = urls;
+                    images.code = "200";
+                    return images;
                 }
                 else
                 {
-                    user.code = Convert.ToString(400);
-                    return user;
+                    images.code = "400";
+                    return images;
                 }
             }
             catch (Exception ex)
@@ -1293,7 +1290,6 @@ namespace CrossCountryApplet.Services
         {
             try
             {
-                UserImgSRepos user = new UserImgSRepos();
                 var result = _CrossCountryRepository.ImgDel(fileName);
                 if (result == 1)
                 {
@@ -1319,21 +1315,21 @@ namespace CrossCountryApplet.Services
         {
             try
             {
-                UserImgSRepos user = new UserImgSRepos();
+                UserImgSRepos images = new UserImgSRepos();
                 if (url.IndexOf(',') == -1)
                 {
-                    var Jobj = _CrossCountryRepository.UserImgSaveUrl(url);
-                    if (Jobj != null)
+                    var savedUrl = _CrossCountryRepository.UserImgSaveUrl(url);
+                    if (savedUrl != null)
                     {
-                        user.UserImgUrl = new List<string>();
-                        user.UserImgUrl.Add(Jobj);
-                        user.code = Convert.ToString(200);
-                        return user;
+                        images.UserImgUrl = new List<string>();
+                        images.UserImgUrl.Add(savedUrl);
+                        images.code = "200";
+                        return images;
                     }
                     else
                     {
-                        user.code = Convert.ToString(400);
-                        return user;
+                        images.code = "400";
+                        return images;
                     }
                 }
                 else
@@ -1342,34 +1338,34 @@ namespace CrossCountryApplet.Services
                     var data = string.Empty;
                     if (aryUrl.Count() > 9)
                     {
-                        user.code = Convert.ToString(401);
-                        return user;
+                        images.code = "401";
+                        return images;
                     }
                     else
                     {
                         for (int i = 0; i < aryUrl.Count(); i++)
                         {
-                            var Jobj = _CrossCountryRepository.UserImgSaveUrl(aryUrl[i]);
+                            var savedUrl = _CrossCountryRepository.UserImgSaveUrl(aryUrl[i]);
                             if (i == 0)
                             {
-                                data = Jobj; 
+                                data = savedUrl; 
                             }
                             else
                             {
-                                data = data + "," + Jobj;
+                                data = data + "," + savedUrl;
                             }
                         }
                         if (data != string.Empty)
                         {
-                            user.UserImgUrl = new List<string>();
-                            user.UserImgUrl.Add(data);
-                            user.code = Convert.ToString(200);
-                            return user;
+                            images.UserImgUrl = new List<string>();
+                            images.UserImgUrl.Add(data);
+                            images.code = "200";
+                            return images;
                         }
                         else
                         {
-                            user.code = Convert.ToString(400);
-                            return user;
+                            images.code = "400";
+                            return images;
                         }
                     }
 
@@ -1400,20 +1396,18 @@ namespace CrossCountryApplet.Services
                     users = userslist[0];//一个openId对应一个用户
                     if (users != null && users.OpenId != null && users.OpenId != "")//进行赋值
                     {
-                        users.id = users.id;
                         users.Mobile = verificationInfo.phone;
-                        users.OpenId = users.OpenId;
                     }
                     var result = _CrossCountryRepository.Modify<Users>(users);
                     if (result > 0)//返回结果
                     {
-                        verification.code = Convert.ToString(200);
+                        verification.code = "200";
                         verification.msg = "true";
                         return verification;
                     }
                     else
                     {
-                        verification.code = Convert.ToString(400);
+                        verification.code = "400";
                         return verification;
                     }
                 }
@@ -1428,13 +1422,13 @@ namespace CrossCountryApplet.Services
                         users.Image = verificationInfo.image;
                         users.Votes = 2;
                         var result = _CrossCountryRepository.Add<Users>(users);//增加
-                        verification.code = Convert.ToString(200);
+                        verification.code = "200";
                         verification.msg = "true";
                         return verification;
                     }
                     else
                     {
-                        verification.code = Convert.ToString(400);
+                        verification.code = "400";
                         verification.msg = "未查询到数据";
                         return verification;
                     }
@@ -1457,15 +1451,14 @@ namespace CrossCountryApplet.Services
         {
             try
             {
-                UserVoteInfo userVoteInfo = new UserVoteInfo();
                 System.Linq.Expressions.Expression<System.Func<UserVoteInfo, bool>> f = m => m.OpenId == voteInfo.OpenId;//查询条件
 
                 var data = _CrossCountryRepository.GetUserVoteInfo(f); //根据openId查询点赞信息
                 var result = _CrossCountryRepository.Add<UserVoteInfo>(voteInfo);//增加
                 if (result > 0)
                 {
-                    System.Linq.Expressions.Expression<System.Func<Users, bool>> deta1 = u => u.OpenId == voteInfo.OpenId;
-                    var datausers = _CrossCountryRepository.GetUsersData(deta1);
+                    System.Linq.Expressions.Expression<System.Func<Users, bool>> voter = u => u.OpenId == voteInfo.OpenId;
+                    var datausers = _CrossCountryRepository.GetUsersData(voter);
                     if (datausers != null)
                     {
                         var userslist = JsonConvert.DeserializeObject<List<Users>>(datausers);
