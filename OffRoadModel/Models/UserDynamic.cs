@@ -38,7 +38,7 @@ namespace OffRoadModel.Models {
         /// </summary>
         public int ForwardingNumber { get; set; } = 0;
 
-        public int num { get; set; }
+        public int Votes { get; set; }
 
         public int Ranking { get; set; }
 

@@ -118,10 +118,10 @@ namespace CrossCountryApplet.Data.Repositories
                         userDynamic.Images.Add(item.Image);
                     }
                     Expression<Func<UserVoteInfo, bool>> userVote = u => (u.dynamicId == item.id);
-                    userDynamic.num = GetCount<UserVoteInfo>(userVote);
+                    userDynamic.Votes = GetCount<UserVoteInfo>(userVote);
                     userDynamics.Add(userDynamic);
                 }
-                userDynamics = userDynamics.OrderByDescending(u => u.num).ToList();
+                userDynamics = userDynamics.OrderByDescending(u => u.Votes).ToList();
                 int ranking = 1;
                 foreach (var item in userDynamics)
                 {
