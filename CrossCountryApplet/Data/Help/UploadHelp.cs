@@ -20,10 +20,10 @@ namespace CrossCountryApplet.Data.Help
         /// <summary>
         /// Set once by the static constructor; null when no encoder's description is exactly JPEG.
         /// </summary>
-        public static readonly ImageCodecInfo JPEGICIinfo;
+        public static readonly ImageCodecInfo JpegCodecInfo;
         static UploadHelp()
         {
-            JPEGICIinfo = GetJPEGICIinfo();
+            JpegCodecInfo = GetJpegCodecInfo();
         }
         /// <summary>
         /// Throws on an empty list. Each file is read fully into memory and scaled by 1 MiB divided
@@ -38,26 +38,25 @@ namespace CrossCountryApplet.Data.Help
                 throw new Exception("没有选择文件！");
             }
 
-            foreach (var formFile in files)
+            foreach (var file in files)
             {
-                var file = formFile;
-                double calculation = (1024.0 * 1024) / Convert.ToDouble(file.Length);
-                calculation = Math.Round(calculation, 2);
+                double scale = (1024.0 * 1024) / file.Length;
+                scale = Math.Round(scale, 2);
                 // Example: a 4 MiB file gives 0.25, so 4000x3000 becomes 1000x750, a sixteenth of
                 // the pixels. A 700 KB file gives about 1.46, which is capped to 1.0 and keeps its
                 // size. From 200 MiB up the factor rounds to 0, and the zero-size Bitmap is
                 // rejected.
-                calculation = Math.Min(calculation, 1.0);
+                scale = Math.Min(scale, 1.0);
 
                 byte[] imgByte = new byte[file.Length];
                 using (Stream upload = file.OpenReadStream())
                 {
-                    upload.ReadExactly(imgByte, 0, System.Convert.ToInt32(file.Length.ToString()));
+                    upload.ReadExactly(imgByte, 0, Convert.ToInt32(file.Length));
                 }
                 using MemoryStream stream = new MemoryStream(imgByte);
                 using Image img = Image.FromStream(stream);
-                var Width = Convert.ToInt32(img.Width * calculation);  //上传图片的宽度
-                var Height = Convert.ToInt32(img.Height * calculation);  //上传图片的高度
+                var Width = Convert.ToInt32(img.Width * scale);  //上传图片的宽度
+                var Height = Convert.ToInt32(img.Height * scale);  //上传图片的高度
                                                                          // 创建位图，宽高为结果的宽高
                 using Bitmap bmp = new Bitmap(Width, Height);
                 // 创建画布
@@ -71,7 +70,7 @@ namespace CrossCountryApplet.Data.Help
                 gp.Clear(Color.Transparent);
                 // 压缩图片
                 gp.DrawImage(img, new Rectangle(0, 0, Width, Height), new Rectangle(0, 0, img.Width, img.Height), GraphicsUnit.Pixel);
-                MemoryStream iptstream = new MemoryStream();
+                MemoryStream pngStream;
                 using (MemoryStream ms = new MemoryStream())
                 {
                     // PNG keeps the transparent background from the Clear call. The bytes are
@@ -81,9 +80,9 @@ namespace CrossCountryApplet.Data.Help
                     byte[] bmpBytes = new byte[ms.Length];
                     ms.Seek(0, SeekOrigin.Begin);
                     ms.Read(bmpBytes, 0, Convert.ToInt32(ms.Length));
-                    iptstream = new MemoryStream(bmpBytes);
+                    pngStream = new MemoryStream(bmpBytes);
                 }
-                images.Add(iptstream);
+                images.Add(pngStream);
             }
             return images;
         }
@@ -105,14 +104,14 @@ namespace CrossCountryApplet.Data.Help
                 ImageFormat tFormat = iSource.RawFormat;
                 // Width is passed before height to match GetZoomSize, even though this method
                 // takes height first.
-                Size tem_size = GetZoomSize(new System.Drawing.Size(iSource.Width, iSource.Height), dWidth, dHeight);
-                Bitmap ob = new Bitmap(tem_size.Width, tem_size.Height);
-                using (Graphics g = Graphics.FromImage(ob))
+                Size size = GetZoomSize(new System.Drawing.Size(iSource.Width, iSource.Height), dWidth, dHeight);
+                Bitmap bitmap = new Bitmap(size.Width, size.Height);
+                using (Graphics g = Graphics.FromImage(bitmap))
                 {
                     g.CompositingQuality = CompositingQuality.HighQuality;
                     g.SmoothingMode = SmoothingMode.HighQuality;
                     g.InterpolationMode = InterpolationMode.HighQualityBicubic;
-                    g.DrawImage(iSource, new Rectangle(0, 0, tem_size.Width, tem_size.Height), 0, 0,
+                    g.DrawImage(iSource, new Rectangle(0, 0, size.Width, size.Height), 0, 0,
                         iSource.Width, iSource.Height, GraphicsUnit.Pixel);
                 }
 
@@ -121,15 +120,15 @@ namespace CrossCountryApplet.Data.Help
                 try
                 {
                     //以下代码为保存图片时，设置压缩质量
-                    if (JPEGICIinfo != null)
+                    if (JpegCodecInfo != null)
                     {
                         // The quality flag goes to the JPEG encoder, so the output is JPEG
                         // whatever the input format was.
-                        ob.Save(ms, JPEGICIinfo, GetEncoderParameters(flag));
+                        bitmap.Save(ms, JpegCodecInfo, GetEncoderParameters(flag));
                     }
                     else
                     {
-                        ob.Save(ms, tFormat);
+                        bitmap.Save(ms, tFormat);
                     }
                     // Rewound so the caller can read from the start; the caller owns the returned
                     // stream and must dispose it.
@@ -145,7 +144,7 @@ namespace CrossCountryApplet.Data.Help
                 finally
                 {
                     iSource.Dispose();
-                    ob.Dispose();
+                    bitmap.Dispose();
                 }
                 return ms;
             }
@@ -183,21 +182,21 @@ namespace CrossCountryApplet.Data.Help
         /// <summary>
         /// 获取Jpeg图片压缩信息
         /// </summary>
-        private static ImageCodecInfo GetJPEGICIinfo()
+        private static ImageCodecInfo GetJpegCodecInfo()
         {
             ImageCodecInfo[] info = ImageCodecInfo.GetImageEncoders();
-            ImageCodecInfo jpegICIinfo = null;
+            ImageCodecInfo jpegCodecInfo = null;
             for (int i = 0; i < info.Length; i++)
             {
                 // Exact, case-sensitive match on the description; the first match wins.
                 if (info[i].FormatDescription.Equals("JPEG"))
                 {
-                    jpegICIinfo = info[i];
+                    jpegCodecInfo = info[i];
                     break;
                 }
             }
 
-            return jpegICIinfo;
+            return jpegCodecInfo;
         }
 
         /// <summary>
