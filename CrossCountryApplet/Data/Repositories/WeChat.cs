@@ -19,7 +19,6 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using CrossCountryApplet.Data.Repositories;
-using CrossCountryApplet.ViewModels;
 using Aliyun.OSS;
 using System.Text;
 using static System.Runtime.InteropServices.RuntimeInformation;
@@ -40,8 +39,6 @@ namespace CrossCountryApplet.Data.Repositories
         {
             var files = Request.Form.Files;
 
-            var size = files.Sum(f => f.Length);
-
             var basePath = Directory.GetCurrentDirectory() + "/wwwroot/img/IdCard/";
             if (!Directory.Exists(basePath))
             {
@@ -50,14 +47,14 @@ namespace CrossCountryApplet.Data.Repositories
             string fileTypes = ".jpg,.jpeg,.png,.bmp";
             int maxSize = 1000000;
             string Mess = "";
-            string filepath = "";
+            string fileUrl = "";
             foreach (var formFile in files)
             {
                 var fileName = Guid.NewGuid().ToString() + "." + Path.GetFileName(formFile.FileName.Substring(formFile.FileName.LastIndexOf(@"\") + 1));
                 var filePath = basePath + fileName;
 
                 ArrayList fileTypeList = ArrayList.Adapter(fileTypes.Split(','));
-                filepath = "/img/IdCard/" + fileName;
+                fileUrl = "/img/IdCard/" + fileName;
 
                 string fileExt = System.IO.Path.GetExtension(filePath).ToLower();
                 if (formFile.Length == 0 || formFile.Length > maxSize)
@@ -76,7 +73,7 @@ namespace CrossCountryApplet.Data.Repositories
                     }
                 }
             }
-            return new { code = files.Count > 0 ? files[0].Length : 0, Mess, URl = filepath };
+            return new { code = files.Count > 0 ? files[0].Length : 0, Mess, URl = fileUrl };
         }
         private static bool IsInsideFolder(string folder, string path)
         {
